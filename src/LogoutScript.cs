@@ -1,0 +1,12 @@
+using UnityEngine;
+using UnityEngine.SceneManagement;
+
+public class LogoutScript : MonoBehaviour
+{
+    public void Logout() {
+
+        PlayerPrefs.DeleteAll();
+
+        SceneManager.LoadScene("VideoIntro");
+    }
+}
