@@ -154,9 +154,7 @@ public class ProfileManager : MonoBehaviour
                 File.WriteAllBytes(pathPic, wwwPofPic.bytes);
             }
 
-            // The backslash separator is joined later by Path.Combine as part of a single segment,
-            // so this path depends on how the platform treats backslashes.
-            string path = nameFolder + "\\profile.png";
+            string path = nameFolder + "/profile.png";
             Debug.Log(wwwPofPic.texture.width + "  *  " + wwwPofPic.texture.height);
 
             // Create a Web Request
@@ -184,8 +182,7 @@ public class ProfileManager : MonoBehaviour
 
 
 
-        // The background picture is fetched even without a profile picture key; its folder is
-        // created only in the profile-picture branch above.
+        // The background picture is fetched even without a profile picture key.
         WWW www = new WWW(PlayerPrefs.GetString("User_Background_Picture"));
 
         yield return www;
@@ -194,6 +191,7 @@ public class ProfileManager : MonoBehaviour
         string nameFolderr = PlayerPrefs.GetString("User_Name") + "'s profile";
 
         string PathDirr = Path.Combine(Application.persistentDataPath, nameFolderr);
+        Directory.CreateDirectory(PathDirr);
 
         
 
@@ -207,7 +205,7 @@ public class ProfileManager : MonoBehaviour
             Debug.Log("Download Background Image");
         }
 
-        string pathh = nameFolderr + "\\background.png";
+        string pathh = nameFolderr + "/background.png";
         Debug.Log(www.texture.width + "  *  " + www.texture.height);
 
         using (uwr = UnityWebRequestTexture.GetTexture(GetFileLocation(pathh)))

@@ -1,7 +1,6 @@
 using System.Collections;
 using System.Collections.Generic;
 using Common;
-using Networking;
 using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.Networking;

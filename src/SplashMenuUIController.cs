@@ -1,5 +1,4 @@
 using Common;
-using Common.Fsm;
 using DG.Tweening;
 using UnityEngine;
 using UnityEngine.Events;

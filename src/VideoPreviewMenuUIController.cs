@@ -1,7 +1,6 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using UI.TikTokEditor;
 using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.Networking;

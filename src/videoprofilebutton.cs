@@ -76,7 +76,7 @@ public class videoprofilebutton : MonoBehaviour
             File.WriteAllBytes(fullPath, www.bytes);
             Debug.Log("Download video image " + fullPath);
         }
-        string urlRoute = userRoute + "\\" + "videoimage.png" + c;
+        string urlRoute = userRoute + "/" + "videoimage.png" + c;
         video.GetComponent<Image>().preserveAspect = true;
         for (int i = 0; i <= b; i++)
         {

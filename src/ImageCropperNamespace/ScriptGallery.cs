@@ -228,6 +228,7 @@ namespace ImageCropperNamespace
             string otherPath = Path.Combine(folderPath, file2);
 
 
+            Directory.CreateDirectory(folderPath);
             File.Delete(fullPath);
             File.Delete(otherPath);
 

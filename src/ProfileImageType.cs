@@ -1,0 +1,5 @@
+public enum ProfileImageType
+{
+    PROFILE,
+    BACKGROUND
+}

@@ -1,0 +1,5 @@
+public enum ProfileType
+{
+    OWN,
+    VISITOR
+}
