@@ -77,6 +77,7 @@ namespace Common
         public static Texture2D ReadTexture(string folder, string fileName)
         {
             Texture2D texture = new Texture2D(2, 2, TextureFormat.RGB24, false);
+            texture.name = fileName;
             texture.LoadImage(File.ReadAllBytes(folder + fileName + AppConstants.IMG_EXTENTION_PNG));
             return texture;
         }
