@@ -61,6 +61,8 @@ public static class MainScene
         var profile = State<ProfileMenuView, ProfileMenuUIController>(UIAppState.PROFILE_UI);
         Fit(profile, "imgUserProfilePic");
         Fit(profile, "imgUserBackground");
+        // The following mark shown in place of the follow button.
+        Add<Text>(profile, "goFollowing").text = "FOLLOWING";
         State<RecordMenuUIView, RecordMenuUIController>(UIAppState.RECORD_UI);
         State<PhotoMenuView, PhotoMenuUIController>(UIAppState.PHOTO_UI);
         State<SearchMenuUIView, SearchMenuController>(UIAppState.SEARCH_UI);
@@ -94,7 +96,7 @@ public static class MainScene
         top.color = new[] { Color.yellow, Color.white, Color.red, Color.cyan };
         Fit(top, "imgProfilePic");
         Fit(Prefab<FollowItemView>(AppConstants.FOLLOW_ITEM_PREFAB), "imgProfile");
-        Prefab<SearchItemView>(AppConstants.SEARCH_ITEM_PREFAB);
+        Add<Text>(Prefab<SearchItemView>(AppConstants.SEARCH_ITEM_PREFAB), "goFollowing").text = "FOLLOWING";
         var grid = Prefab<VideoPorfileView>(AppConstants.PROFILE_VIDEO_PREFAB);
         Fit(grid, "imgVideo");
         // Frames for the states P, E, B, T and any other.
