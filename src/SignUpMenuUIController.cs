@@ -89,8 +89,7 @@ public class SignUpMenuUIController : UIBaseController
         string userName = signUpMenuUIView.inputUserName.text;
         string email = signUpMenuUIView.inputEmail.text;
         string password = signUpMenuUIView.inputPassword.text;
-        // Both strings read the same field, so the check below always passes.
-        string confirmPassword = signUpMenuUIView.inputPassword.text;
+        string confirmPassword = signUpMenuUIView.inputConfirmPassword.text;
 
         string year = signUpMenuUIView.inputYear.text;
         string month = signUpMenuUIView.inputMonth.text;
