@@ -42,6 +42,8 @@ public static class MainScene
 
         var splash = State<SplasMenuUIView, SplashMenuUIController>(UIAppState.SPLASH_UI);
         Add<VideoPlayer>(splash, "_videoPlayer").clip = new VideoClip(3, 1080, 1920) { name = "splash" };
+        // The start text waits unseen until ShowTextAnimation fades it in and out.
+        Add<Text>(splash, "txtStart").color = new Color(1, 1, 1, 0);
         var login = State<LoginMenuUIView, LoginMenuUIController>(UIAppState.LOGIN_UI);
         Add<Button>(login, "btnClose", Add<RectTransform>(login, "rectDisclaimerPanel"));
         State<SignUpMenuUIView, SignUpMenuUIController>(UIAppState.SIGNUP_UI);
