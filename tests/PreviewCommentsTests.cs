@@ -118,7 +118,7 @@ public class PreviewCommentsTests : AppTest
     }
 
     [Fact]
-    public void NoKeepsTheVideoAndAFailedDeleteShowsTheErrorAndStays()
+    public void NoKeepsTheVideoAndAFailedDeleteShowsTheErrorAndAFailedPostKeepsTheText()
     {
         OpenOwnVideo("#2");
         Do("click " + P + "btnDelete");
@@ -134,5 +134,11 @@ public class PreviewCommentsTests : AppTest
         s = Do("click Canvas/Popup/btnConfirm");
         Assert.Contains(P + "rawImageVideo [raw v107.mp4", s);
         Assert.DoesNotContain("Canvas/Popup/", s);
+
+        // A post the server refuses (not "Done") keeps the text and adds nothing.
+        Do("type " + P + "inputComment still here");
+        s = Do("click " + P + "btnSend");
+        Assert.Contains(P + "inputComment [input \"still here\"]", s);
+        Assert.DoesNotContain(Store.Comments, c => c.Video == 107);
     }
 }
