@@ -72,6 +72,8 @@ namespace UnityEngine.Video
         public void Play()
         {
             Prepare();
+            // A clip that played to its end starts over.
+            if (time >= length) time = 0;
             isPlaying = isPrepared;
         }
 
