@@ -185,8 +185,9 @@ public class RecordMenuUIController : UIBaseController, IAudioProcessor
 
     private void OnClickBack()
     {
-        // Leaving mid-recording is refused so the recorder and microphone are never left running.
-        if(startRecording)
+        // Leaving mid-recording or mid-countdown is refused so the recorder and microphone are never
+        // left running.
+        if(startRecording || startCountDown)
         {
             return;
         }
