@@ -45,6 +45,8 @@ public class VideoPorfileView : MonoBehaviour
 
     public void Setup(UserVideo userVideo)
     {
+        // A reused cell drops its old thumbnail, so an "Empty" one shows none.
+        imgVideo.sprite = null;
         if (userVideo.Thumbnail != "Empty")
         {
             if (coroutine != null)
