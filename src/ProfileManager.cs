@@ -82,6 +82,7 @@ public class ProfileManager : MonoBehaviour
     {
         StartCoroutine(BannerInfoCharge());
         StartCoroutine(ProfilePostCharge());
+        StartCoroutine(VideoInfoCharge());
     }
 
     void Update()

@@ -45,6 +45,8 @@ public class TryScript : MonoBehaviour
   
         //Form creation
         WWWForm form = new WWWForm();
+        while (!PlayerPrefs.HasKey ("Domain"))
+            yield return null;
         ProfileInfoUrl = PlayerPrefs.GetString("Domain")+ "/admin/infoprofile";
         // Add some parameters
         form.AddField("userIdPost", PlayerPrefs.GetInt("User_ID"));

@@ -19,8 +19,6 @@ public class UserButtonScript : MonoBehaviour
     // Use this for initialization
     void Start ()
     {
-        StartCoroutine (FollowCheck ());
-
         usrBtn.onClick.AddListener (ClickRoute);
         usrFllw.onClick.AddListener (ClickFollow);
     }
@@ -33,6 +31,7 @@ public class UserButtonScript : MonoBehaviour
             StartCoroutine (constructPicture (userPic));
         userId = usrId;
         scrollList = currentScrollUser;
+        StartCoroutine (FollowCheck ());
     }
 
     IEnumerator constructPicture(string route)
