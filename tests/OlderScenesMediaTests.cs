@@ -1,0 +1,150 @@
+// The older scenes of pictures, uploads, the video overlay, scene loading and effects.
+using System;
+using System.IO;
+using System.Linq;
+using UnityEngine;
+using UnityEngine.Android;
+using UnityEngine.SceneManagement;
+using Xunit;
+
+public class OlderScenesMediaTests : OlderSceneTest
+{
+    const string Gallery = "ScriptGallery/ScriptGallery/";
+
+    [Theory]
+    [InlineData(1, "profile", " Your Profile Image Updated Successfully")]
+    [InlineData(0, "background", " Your Background Image Updated Successfully")]
+    public void GalleryPictureIsUploadedAndTheProfileLoads(int picture, string kind, string message)
+    {
+        Directory.CreateDirectory(Path.Combine(data, "NGallery"));
+        File.Copy(Path.Combine(Application.streamingAssetsPath, "myDownloadedFile.png"), Path.Combine(data, "NGallery", "a.png"));
+        Keep("User_ID", 32, "User_Name", "bob", "User_Picture", picture);
+        Assert.Contains(Gallery + "webcam [raw texture 640x480]", Start("ScriptGallery"));
+        Assert.Contains(Gallery + "upload_text \"" + message + "\"", Do("call ScriptGallery/ScriptGallery uploadPicture"));
+        var bob = Store.Users.Find(u => u.Id == 32);
+        Assert.Equal($"32/images/{kind}/{kind}32_1.jpg", picture == 1 ? bob.Picture : bob.Background);
+        Do("wait 0");
+        Assert.Equal("Profile", Scene);
+    }
+
+    [Fact]
+    public void GalleryPlaysTakesAndPicksPicturesAndGoesBack()
+    {
+        Keep("User_ID", 32, "User_Name", "bob", "User_Picture", 1, "Back_Route", "TopTen");
+        Start("ScriptGallery");
+        Assert.Contains(Gallery + "VideoWait [video 1.0/3.0s playing]", Do("call ScriptGallery/ScriptGallery Play"));
+        Do("call ScriptGallery/ScriptGallery takePicture");
+        Assert.Contains(Gallery + "RawVideo/Messtext \"Uploading your picture...\"", Do("wait 0"));
+        Assert.True(File.Exists(Path.Combine(data, "NGallery", "My img {0}.png")));
+        Assert.Equal("32/images/profile/profile32.png", Store.Users.Find(u => u.Id == 32).Picture);
+        Do("call ScriptGallery/ScriptGallery PickImage2");
+        Assert.Equal(File.ReadAllBytes(Path.Combine(Application.dataPath, "bob.jpg")), File.ReadAllBytes(Store.Full("32/images/profile/profile.jpg")));
+
+        Start("ScriptGallery");
+        Do("key Escape");
+        Assert.Equal("TopTen", Scene);
+    }
+
+    [Theory]
+    [InlineData("UploadDraft", "D")]
+    [InlineData("UploadEvent", "E")]
+    public void RecordedClipIsUploadedWithItsType(string method, string type)
+    {
+        string clip = Path.Combine(data, "clip.mp4");
+        File.WriteAllBytes(clip, new byte[] { 1, 2, 3 });
+        Keep("User_ID", 33, "path_video", clip);
+        Start("UploadServerScript");
+        EngineHost.Find("UploadServerScript/UploadServerScript").SendMessage(method);
+        Assert.True(Shows("UploadServerScript/UploadServerScript/Uploading"));
+        Assert.Contains("UploadServerScript/UploadServerScript/Uploading2 \"Video uploaded\"", Do("wait 2"));
+        Assert.DoesNotContain("Uploading", Do("wait 1"));
+        var v = Store.Videos.Last();
+        Assert.Equal((33, type, "33/videos/clip.mp4"), (v.Owner, v.Type, v.File));
+    }
+
+    [Fact]
+    public void VideoOverlayShowsTheUploaderAndItsButtons()
+    {
+        const string overlay = "UserVideoBehaviour/UserVideoBehaviour/";
+        Keep("userid_pass", "33", "picture_pass", H + "33/images/profile/profile33.png", "votes", "15", "picture_pa", H + "33/videos/t103.png");
+        Assert.Contains(overlay + "UserProfile [image none]", Start("UserVideoBehaviour"));
+        Assert.Contains(overlay + "UserProfile [image profile33.png", Do("call UserVideoBehaviour/UserVideoBehaviour AppersEvents"));
+        Assert.DoesNotContain("[button]", Screen);
+        Assert.Contains(overlay + "comment \"Comments\" [button]", Do("wait 0"));
+        Do("wait 3");
+        Assert.Contains(overlay + "profile \"Profile\" [button]", Screen);
+        Assert.DoesNotContain("[button]", Do("wait 0"));
+        Do("call UserVideoBehaviour/UserVideoBehaviour AppersEvents");
+        Do("wait 0");
+        Do("click " + overlay + "profile");
+        Assert.Equal(("ProfileVisitor", "33"), (Scene, Pref("Profile_Visitor")));
+
+        Start("UserVideoBehaviour");
+        Do("call UserVideoBehaviour/UserVideoBehaviour CommentsByButton");
+        Assert.Equal(("VideoCommentsPreview", "15", H + "33/videos/t103.png", "NewUIExample"),
+            (Scene, Pref("Votes"), Pref("Video_Thumbnail"), Pref("Back_Route")));
+    }
+
+    [Fact]
+    public void VideoButtonShowsItsVideoAndHandsItOn()
+    {
+        Keep("User_Name", "eve");
+        Start("videoprofilebutton");
+        Get<videoprofilebutton>("videoprofilebutton/videoprofilebutton").Setup("103", H + "33/videos/t103.png", "E", "15",
+            H + "33/videos/v103.mp4", 0, 1, Get<VideoPreviewScrollList>("videoprofilebutton/VideoPreviewScrollList"));
+        string screen = Do("wait 0");
+        Assert.Contains("videoprofilebutton/videoprofilebutton/VideoFrame [image frameE", screen);
+        Assert.Contains("videoprofilebutton/videoprofilebutton/VideoFrame/VideoImage [image videoimage.png1", screen);
+        Assert.Contains("videoprofilebutton/videoprofilebutton/votos \"15 votes\"", screen);
+        Assert.True(File.Exists(Path.Combine(data, "eve's profile", "videoimage.png1")));
+        Do("click videoprofilebutton/videoprofilebutton");
+        Assert.Equal(("VideoCommentsPreview", "103", H + "33/videos/v103.mp4", "Profile"),
+            (Scene, Pref("Video_Id"), Pref("Video_Preview"), Pref("Back_Route")));
+    }
+
+    [Fact]
+    public void ImageLoaderShowsTheStreamingPictureAndMicrophoneScenesAskPermissions()
+    {
+        Assert.Contains("ImageLoader/ImageLoader/UsrImage [image myDownloadedFile.png", Start("ImageLoader"));
+        const string mic = "android.permission.RECORD_AUDIO";
+        Start("MicrophoneCall");
+        Assert.True(Permission.HasUserAuthorizedPermission(mic));
+        Start("MicrophoneTest");
+        Assert.True(Application.HasUserAuthorization(UserAuthorization.WebCam));
+        SceneManager.LoadScene("MicrophoneTest");
+        EngineHost.Run(1);
+        Assert.True(Permission.HasUserAuthorizedPermission(mic));
+    }
+
+    [Fact]
+    public void LevelIsLoadedAdditivelyInPlaceOfTheLastOne()
+    {
+        Start("LoadedSceneManager");
+        int calls = 0;
+        LoadedSceneManager.Instance.LoadSceneLevel(Array.IndexOf(Scenes.BuildList, "ImageLoader"), () => calls++);
+        EngineHost.Run(1);
+        Assert.Equal(("ImageLoader", 1), (Scene, calls));
+        LoadedSceneManager.Instance.LoadSceneLevel(Array.IndexOf(Scenes.BuildList, "csShowAllEffect"), () => calls++);
+        EngineHost.Run(1);
+        Assert.Equal(("csShowAllEffect", 2), (Scene, calls));
+        Assert.Null(EngineHost.Find("ImageLoader/ImageLoader"));
+        Assert.NotNull(EngineHost.Find("LoadedSceneManager/LoadedSceneManager"));
+    }
+
+    [Fact]
+    public void EffectsStepWithTheKeysAndMove()
+    {
+        Assert.Contains("csShowAllEffect/csShowAllEffect/Text1 \"1:Fire\"", Start("csShowAllEffect"));
+        Assert.True(EngineHost.Find("Fire(Clone)").transform.position.z < -5);
+        Assert.Contains("Smoke(Clone) [image Smoke", Do("key X"));
+        Assert.Contains("Text1 \"2:Smoke\"", Screen);
+        Assert.DoesNotContain("Fire(Clone)", Screen);
+        Assert.Equal(0.01f, EngineHost.Find("Smoke(Clone)").transform.position.y);
+        Do("key C");
+        Assert.Contains("Text1 \"2:Smoke\"", Screen);
+        Assert.Single(Screen.Split('\n'), l => l.StartsWith("Smoke(Clone)"));
+        Assert.Contains("Fire(Clone) [image Fire", Do("key Z"));
+        Assert.Contains("Text1 \"1:Fire\"", Screen);
+        Assert.DoesNotContain("Smoke(Clone)", Screen);
+    }
+}
