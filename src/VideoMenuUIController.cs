@@ -133,7 +133,7 @@ public class VideoMenuUIController:UIBaseController
         base.OnExit();
         RemoveListener();
         videoMenuView.Clean();
-        StopCoroutine(PlayVideo());
+        StopAllCoroutines();
         Clean();
     }
 
