@@ -767,7 +767,8 @@ public class VideoMenuUIController:UIBaseController
 
     private void OnEndDrag(PointerEventData evendata)
     {
-        if(startAim) 
+        // A clip already shot takes no second shot.
+        if(startAim && !hasShootUser) 
         {
             // Releasing before the clip is prepared takes no shot, and startAim stays set.
             if(!currentVideoPlaying.isPrepared)
