@@ -133,7 +133,7 @@ public class VideoMenuUIController:UIBaseController
         base.OnExit();
         RemoveListener();
         videoMenuView.Clean();
-        StopCoroutine(PlayVideo());
+        StopAllCoroutines();
         Clean();
     }
 
@@ -767,7 +767,8 @@ public class VideoMenuUIController:UIBaseController
 
     private void OnEndDrag(PointerEventData evendata)
     {
-        if(startAim) 
+        // A clip already shot takes no second shot.
+        if(startAim && !hasShootUser) 
         {
             // Releasing before the clip is prepared takes no shot, and startAim stays set.
             if(!currentVideoPlaying.isPrepared)
