@@ -1,3 +1,4 @@
+using UnityEngine;
 using UnityEngine.Events;
 
 /// <summary>
@@ -7,6 +8,6 @@ public static class NotificationController
 {
     public static void Show(string text, bool autoHide, UnityAction callback = null)
     {
-        NotificationView.Instance.ShowNotification(text, autoHide, callback);
+        Object.FindObjectOfType<NotificationView>().ShowNotification(text, autoHide, callback);
     }
 }

@@ -4,24 +4,15 @@ using UnityEngine.Events;
 using UnityEngine.UI;
 
 /// <summary>
-/// The scene's notice panel, faded through the CanvasGroup on its object (keep the object active
-/// with alpha 0 so it registers itself on Awake). NotificationController drives it.
+/// The scene's notice panel, faded through the CanvasGroup on its object (kept active with alpha 0,
+/// so NotificationController finds it).
 /// </summary>
 public class NotificationView : UIBaseView
 {
-    public static NotificationView Instance { get; private set; }
-
     public Text txtNotification;
     public float showTime = 2f;
 
     private Coroutine hideCoroutine;
-
-    private void Awake()
-    {
-        // Declaring Awake hides the base one, so the CanvasGroup is fetched here too.
-        canvasGroup = GetComponent<CanvasGroup>();
-        Instance = this;
-    }
 
     /// <summary>
     /// A new notice replaces the one showing. With autoHide the notice hides after showTime

@@ -1,3 +1,4 @@
+using UnityEngine;
 using UnityEngine.Events;
 
 /// <summary>
@@ -11,7 +12,7 @@ public static class PopupController
     public static void ShowPopup(string title, string description, string confirmText, string cancelText,
         bool showTitle, bool showConfirm, bool showCancel, UnityAction onConfirm, UnityAction onCancel)
     {
-        PopupView.Instance.ShowPopup(title, description, confirmText, cancelText,
+        Object.FindObjectOfType<PopupView>().ShowPopup(title, description, confirmText, cancelText,
             showTitle, showConfirm, showCancel, onConfirm, onCancel);
     }
 

@@ -3,26 +3,17 @@ using UnityEngine.Events;
 using UnityEngine.UI;
 
 /// <summary>
-/// The scene's popup panel, faded through the CanvasGroup on its object (keep the object active
-/// with alpha 0 so it registers itself on Awake). PopupController drives it.
+/// The scene's popup panel, faded through the CanvasGroup on its object (kept active with alpha 0,
+/// so PopupController finds it).
 /// </summary>
 public class PopupView : UIBaseView
 {
-    public static PopupView Instance { get; private set; }
-
     public Text txtTitle;
     public Text txtDescription;
     public Button btnConfirm;
     public Button btnCancel;
     public Text txtConfirm;
     public Text txtCancel;
-
-    private void Awake()
-    {
-        // Declaring Awake hides the base one, so the CanvasGroup is fetched here too.
-        canvasGroup = GetComponent<CanvasGroup>();
-        Instance = this;
-    }
 
     /// <summary>
     /// Either button hides the popup, then runs its callback.
