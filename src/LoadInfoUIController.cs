@@ -257,6 +257,7 @@ public class LoadInfoUIController : UIBaseController
         // continue.
         if (string.IsNullOrEmpty(result))
         {
+            appManager.videoMenuUIController.LoadEventVideos();
             success = true;
             yield break;
         }

@@ -36,9 +36,14 @@ public class UserController
     }
 
     #region Functions
+    /// <summary>
+    /// The voted ids are the current user's, so a new current user starts without the previous
+    /// one's; loading reads them back from the user's VideoIDList.
+    /// </summary>
     public void SetCurrentUser(User user)
     {
         currentUser = user;
+        votedIDs.Clear();
     }
 
     public void SetUserVisitor(User user)

@@ -360,6 +360,8 @@ public class VideoMenuUIController:UIBaseController
         // Returns pooled players first, so players from an earlier load are not kept in the list.
         appManager.poolManager.ResetObjectList(AppConstants.VIDEO_PLAYER_PREFAB);
         eventsVideoList.Clear();
+        // A rebuilt list is played from its start.
+        ResetVideoIndex();
 
         int count               = 0;
 
@@ -581,6 +583,8 @@ public class VideoMenuUIController:UIBaseController
     {
         if(!hasShootUser)
         {
+            // The clip is scored now, so a drag while its stars show takes no shot.
+            hasShootUser                        = true;
             StartCoroutine(PostScoreToServerCoroutine(true));
 
             ShowStarRatingAnimation(() => 

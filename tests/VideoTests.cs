@@ -133,6 +133,59 @@ public class VideoTests : AppTest
         Assert.DoesNotContain("btnEditProfile", Screen);
     }
 
+    // Logs out through the profile and logs in as another user in the same run.
+    static string LogOutAndIn(string name, string password)
+    {
+        Do("click " + V + "btnProfile");
+        Do("click Canvas/PROFILE_UI/btnLogout");
+        Do("click Canvas/Popup/btnConfirm");
+        Do("type Canvas/LOGIN_UI/inputUserName " + name);
+        Do("type Canvas/LOGIN_UI/inputPassword " + password);
+        Do("click Canvas/LOGIN_UI/btnLogin");
+        if (Shows("Canvas/LOAD_INFO_UI/tutorialGO/buttonSkip"))
+            Do("click Canvas/LOAD_INFO_UI/tutorialGO/buttonSkip");
+        Assert.True(RunUntil(() => Shows("Canvas/VIDEO_UI")), Screen);
+        return Do("wait 1");
+    }
+
+    [Fact]
+    public void EachFeedInOneRunPlaysFromItsStartWithoutAnotherUsersVotesAndAnEmptyOneShowsNoMoreVideos()
+    {
+        SignIn();
+        Do("drag " + V + "rectCrosshair 540 960");
+        Assert.True(RunUntil(() => Screen.Contains(V + "videoRawImage [raw v102.mp4")), Screen);
+        Do("drag " + V + "rectCrosshair 540 960");
+        Assert.True(RunUntil(() => Screen.Contains(V + "videoRawImage [raw v103.mp4")), Screen);
+
+        // bob scored 101 and 103 in the seed; ana's votes are not his.
+        string screen = LogOutAndIn("bob", "bob123");
+        Assert.Contains(V + "videoRawImage [raw v102.mp4", screen);
+        Assert.Contains(V + "visitorImagePanel/visitorName \"bob\"", screen);
+
+        Assert.Contains(V + "videoRawImage [raw v103.mp4", LogOutAndIn("ana", "ana123"));
+
+        foreach (var v in Store.Videos.Where(v => v.Type == "E")) Store.Scores[(33, v.Id)] = 50;
+        screen = LogOutAndIn("eve", "eve123");
+        Assert.Contains(V + "noMoreVideosGO \"NO MORE VIDEOS\"", screen);
+        Assert.Contains(V + "goResetPanel/btnResetVote [button]", screen);
+        Assert.DoesNotContain("VideoPlayerPrefab", screen);
+    }
+
+    [Fact]
+    public void ADragWhileAFinishedClipsStarsShowTakesNoShot()
+    {
+        ScoredAllBut(104, 110);
+        SignIn();
+        Assert.True(RunUntil(() => Screen.Contains(V + "canvasGroupStars/imgRateStars")), Screen);
+        Do("drag " + V + "rectCrosshair 540 960");
+        Assert.True(RunUntil(() => Screen.Contains(V + "videoRawImage [raw v110.mp4")), Screen);
+        Assert.True(RunUntil(() => Regex.IsMatch(Screen, @"\[video 4\.\d/5\.0s playing")), Screen);
+        Assert.False(AnaScored(110));
+        Assert.Equal(100, Store.Scores[(31, 104)]);
+        Assert.True(RunUntil(() => AnaScored(110)), Screen);
+        Assert.Equal(100, Store.Scores[(31, 110)]);
+    }
+
     [Fact]
     public void ASecondShotDuringTheRatingIsNotTaken()
     {
