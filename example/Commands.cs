@@ -2,6 +2,8 @@
 // button would, then one second of frames runs and the screen is printed.
 using System;
 using System.Globalization;
+using System.Linq;
+using System.Reflection;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
@@ -31,7 +33,7 @@ public static class Commands
             case "wait": EngineHost.Run(float.Parse(rest, CultureInfo.InvariantCulture)); break;
             case "screen": return EngineHost.ScreenText();
             case "quit": return null;
-            default: return "commands: click PATH, type PATH TEXT, drag PATH X Y, key KEYCODE, call PATH METHOD, wait SECONDS, screen, quit";
+            default: return "commands: click PATH, type PATH TEXT, drag PATH X Y, key KEYCODE, call PATH METHOD [ARG...], wait SECONDS, screen, quit";
         }
         if (refused != null) return refused;
         EngineHost.Run(1f);
@@ -79,9 +81,30 @@ public static class Commands
     static string Call(string rest)
     {
         string[] words = rest.Split(' ');
-        GameObject go = words.Length == 2 ? EngineHost.Find(words[0]) : null;
-        if (go == null) return words.Length == 2 ? "no active object " + words[0] : "call PATH METHOD";
-        go.SendMessage(words[1]);
+        GameObject go = words.Length >= 2 ? EngineHost.Find(words[0]) : null;
+        if (go == null) return words.Length >= 2 ? "no active object " + words[0] : "call PATH METHOD [ARG...]";
+        if (words.Length == 2)
+        {
+            go.SendMessage(words[1]);
+            return null;
+        }
+        // With arguments, the script's method is called as its caller would: the words converted to
+        // the parameters' types, a Component given by its path, a delegate as a callback that prints.
+        MonoBehaviour script = go.GetComponent<MonoBehaviour>();
+        MethodInfo method = script?.GetType().GetMethods().FirstOrDefault(m => m.Name == words[1] && m.GetParameters().Length >= words.Length - 2);
+        if (method == null) return words[0] + " has no " + words[1] + " for " + (words.Length - 2) + " arguments";
+        Action back = () => Console.WriteLine("called back");
+        try
+        {
+            object[] args = Array.ConvertAll(method.GetParameters(), p =>
+                typeof(Delegate).IsAssignableFrom(p.ParameterType) ? Delegate.CreateDelegate(p.ParameterType, back.Target, back.Method)
+                : p.Position + 2 >= words.Length ? p.DefaultValue
+                : typeof(Component).IsAssignableFrom(p.ParameterType)
+                    ? typeof(GameObject).GetMethod("GetComponent").MakeGenericMethod(p.ParameterType).Invoke(EngineHost.Find(words[p.Position + 2]), null)
+                : Convert.ChangeType(words[p.Position + 2], p.ParameterType, CultureInfo.InvariantCulture));
+            method.Invoke(script, BindingFlags.DoNotWrapExceptions, null, args, null);
+        }
+        catch (Exception e) { return e.GetType().Name + ": " + e.Message; }
         return null;
     }
 

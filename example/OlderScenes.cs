@@ -4,6 +4,7 @@
 // cross-references, pool prefabs (inactive), the components the code takes with GetComponent, clips.
 // A scene that no script of src/ belongs to loads empty.
 using System;
+using System.Linq;
 using ImageCropperNamespace;
 using UnityEngine;
 using UnityEngine.UI;
@@ -89,7 +90,8 @@ public static class OlderScenes
             "csShowAllEffect" => r =>
             {
                 var s = Script<csShowAllEffect>(r);
-                s.EffectNames = new[] { "Fire", "Smoke", "Spark" };
+                // The keys step through 100 effects (the script's bound): three named, the rest numbered.
+                s.EffectNames = new[] { "Fire", "Smoke", "Spark" }.Concat(Enumerable.Range(4, 97).Select(n => "Effect" + n)).ToArray();
                 s.Effect2Names = new[] { "Smoke" };
                 // The prefabs are active under an inactive holder: they don't run, their clones do.
                 GameObject prefabs = Child(r, "Prefabs", false);

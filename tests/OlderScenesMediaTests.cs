@@ -3,8 +3,6 @@ using System;
 using System.IO;
 using System.Linq;
 using UnityEngine;
-using UnityEngine.Android;
-using UnityEngine.SceneManagement;
 using Xunit;
 
 public class OlderScenesMediaTests : OlderSceneTest
@@ -90,43 +88,40 @@ public class OlderScenesMediaTests : OlderSceneTest
     {
         Keep("User_Name", "eve");
         Start("videoprofilebutton");
-        Get<videoprofilebutton>("videoprofilebutton/videoprofilebutton").Setup("103", H + "33/videos/t103.png", "E", "15",
-            H + "33/videos/v103.mp4", 0, 1, Get<VideoPreviewScrollList>("videoprofilebutton/VideoPreviewScrollList"));
-        string screen = Do("wait 0");
+        string screen = Do("call videoprofilebutton/videoprofilebutton Setup 108 " + H + "32/videos/t108.png E 7 "
+            + H + "32/videos/v108.mp4 0 1 videoprofilebutton/VideoPreviewScrollList");
         Assert.Contains("videoprofilebutton/videoprofilebutton/VideoFrame [image frameE", screen);
         Assert.Contains("videoprofilebutton/videoprofilebutton/VideoFrame/VideoImage [image videoimage.png1", screen);
-        Assert.Contains("videoprofilebutton/videoprofilebutton/votos \"15 votes\"", screen);
+        Assert.Contains("videoprofilebutton/videoprofilebutton/votos \"7 votes\"", screen);
         Assert.True(File.Exists(Path.Combine(data, "eve's profile", "videoimage.png1")));
         Do("click videoprofilebutton/videoprofilebutton");
-        Assert.Equal(("VideoCommentsPreview", "103", H + "33/videos/v103.mp4", "Profile"),
-            (Scene, Pref("Video_Id"), Pref("Video_Preview"), Pref("Back_Route")));
+        Assert.Equal(("VideoCommentsPreview", "108", "7", H + "32/videos/v108.mp4", "Profile"),
+            (Scene, Pref("Video_Id"), Pref("Votes"), Pref("Video_Preview"), Pref("Back_Route")));
     }
 
     [Fact]
     public void ImageLoaderShowsTheStreamingPictureAndMicrophoneScenesAskPermissions()
     {
         Assert.Contains("ImageLoader/ImageLoader/UsrImage [image myDownloadedFile.png", Start("ImageLoader"));
-        const string mic = "android.permission.RECORD_AUDIO";
-        Start("MicrophoneCall");
-        Assert.True(Permission.HasUserAuthorizedPermission(mic));
-        Start("MicrophoneTest");
-        Assert.True(Application.HasUserAuthorization(UserAuthorization.WebCam));
-        SceneManager.LoadScene("MicrophoneTest");
-        EngineHost.Run(1);
-        Assert.True(Permission.HasUserAuthorizedPermission(mic));
+        const string mic = "Permission asked: android.permission.RECORD_AUDIO";
+        Assert.Contains(mic, Printed(() => Start("MicrophoneCall")));
+        Assert.DoesNotContain(mic, Printed(() => Start("MicrophoneCall")));
+        Environment.SetEnvironmentVariable("APP_DATA", Path.Combine(data, "device2"));
+        string first = Printed(() => Start("MicrophoneTest"));
+        Assert.Contains("Authorization asked: WebCam", first);
+        Assert.DoesNotContain(mic, first);
+        Assert.Contains(mic, Printed(() => Start("MicrophoneTest")));
     }
 
     [Fact]
     public void LevelIsLoadedAdditivelyInPlaceOfTheLastOne()
     {
         Start("LoadedSceneManager");
-        int calls = 0;
-        LoadedSceneManager.Instance.LoadSceneLevel(Array.IndexOf(Scenes.BuildList, "ImageLoader"), () => calls++);
-        EngineHost.Run(1);
-        Assert.Equal(("ImageLoader", 1), (Scene, calls));
-        LoadedSceneManager.Instance.LoadSceneLevel(Array.IndexOf(Scenes.BuildList, "csShowAllEffect"), () => calls++);
-        EngineHost.Run(1);
-        Assert.Equal(("csShowAllEffect", 2), (Scene, calls));
+        foreach (string level in new[] { "ImageLoader", "csShowAllEffect" })
+        {
+            string printed = Printed(() => Do("call LoadedSceneManager/LoadedSceneManager LoadSceneLevel " + Array.IndexOf(Scenes.BuildList, level)));
+            Assert.Equal((level, 1), (Scene, printed.Split('\n').Count(l => l == "called back")));
+        }
         Assert.Null(EngineHost.Find("ImageLoader/ImageLoader"));
         Assert.NotNull(EngineHost.Find("LoadedSceneManager/LoadedSceneManager"));
     }
@@ -146,5 +141,8 @@ public class OlderScenesMediaTests : OlderSceneTest
         Assert.Contains("Fire(Clone) [image Fire", Do("key Z"));
         Assert.Contains("Text1 \"1:Fire\"", Screen);
         Assert.DoesNotContain("Smoke(Clone)", Screen);
+        Assert.Contains("Effect100(Clone) [image Effect100", Do("key Z"));
+        Assert.Contains("Text1 \"100:Effect100\"", Screen);
+        Assert.Contains("Text1 \"1:Fire\"", Do("key X"));
     }
 }

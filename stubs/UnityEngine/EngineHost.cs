@@ -3,6 +3,7 @@
 using System;
 using System.Collections.Generic;
 using System.Globalization;
+using System.IO;
 using System.Linq;
 using System.Reflection;
 using UnityEngine.SceneManagement;
@@ -39,6 +40,7 @@ namespace UnityEngine
             PendingOperations.Clear();
             Coroutine.Running.Clear();
             Granted.Clear();
+            if (File.Exists(Application.GrantsFile)) Granted.UnionWith(File.ReadAllLines(Application.GrantsFile));
             keys.Clear();
             pressed.Clear();
             frame = 0;

@@ -1,5 +1,6 @@
 // Stand-in for the Unity engine's static services: Application, Time, Screen, Input, Random, Debug,
-// PlayerPrefs (kept in a file in persistentDataPath), Resources, Handheld and Android permissions.
+// PlayerPrefs (kept in a file in persistentDataPath), Resources, Handheld and Android permissions
+// (asked once, with a logged line for the device's dialog, and kept in a file in persistentDataPath).
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -31,11 +32,21 @@ namespace UnityEngine
 
         public static AsyncOperation RequestUserAuthorization(UserAuthorization mode)
         {
-            EngineHost.Granted.Add(mode.ToString());
+            Ask("Authorization asked: ", mode.ToString());
             return new AsyncOperation { isDone = true };
         }
 
         public static bool HasUserAuthorization(UserAuthorization mode) => EngineHost.Granted.Contains(mode.ToString());
+
+        internal static string GrantsFile => Path.Combine(persistentDataPath, "Permissions.txt");
+
+        // The device's dialog, answered yes: shown the first time only, the grant kept.
+        internal static void Ask(string dialog, string permission)
+        {
+            if (!EngineHost.Granted.Add(permission)) return;
+            Debug.Log(dialog + permission);
+            File.AppendAllLines(GrantsFile, new[] { permission });
+        }
     }
 
     public static class Time
@@ -151,6 +162,6 @@ namespace UnityEngine.Android
         public const string Microphone = "android.permission.RECORD_AUDIO";
 
         public static bool HasUserAuthorizedPermission(string permission) => EngineHost.Granted.Contains(permission);
-        public static void RequestUserPermission(string permission) => EngineHost.Granted.Add(permission);
+        public static void RequestUserPermission(string permission) => Application.Ask("Permission asked: ", permission);
     }
 }
