@@ -30,10 +30,26 @@ public abstract class AppTest : IDisposable
 
     protected static bool Shows(string path) => EngineHost.IsVisible(EngineHost.Find(path));
 
+    // The lines printed while act runs (the log, the host's callbacks).
+    protected static string Printed(Action act)
+    {
+        TextWriter screen = Console.Out;
+        var printed = new StringWriter();
+        Console.SetOut(printed);
+        try { act(); } finally { Console.SetOut(screen); }
+        return printed.ToString();
+    }
+
+    protected static string LogIn(string name, string password)
+    {
+        Do("type Canvas/LOGIN_UI/inputUserName " + name);
+        Do("type Canvas/LOGIN_UI/inputPassword " + password);
+        return Do("click Canvas/LOGIN_UI/btnLogin");
+    }
+
     /// <summary>
     /// Starts the main scene and plays the start: the splash to its end, start, log in (when the
-    /// login panel shows), skip the tutorial (when it shows), then a second on the video panel.
-    /// Returns that screen.
+    /// login panel shows), then LoadVideos. Returns that screen.
     /// </summary>
     protected static string SignIn(string name = "ana", string password = "ana123")
     {
@@ -41,11 +57,16 @@ public abstract class AppTest : IDisposable
         Assert.True(RunUntil(() => Shows("Canvas/SPLASH_UI/btnStart")), Screen);
         Do("click Canvas/SPLASH_UI/btnStart");
         if (Shows("Canvas/LOGIN_UI"))
-        {
-            Do("type Canvas/LOGIN_UI/inputUserName " + name);
-            Do("type Canvas/LOGIN_UI/inputPassword " + password);
-            Do("click Canvas/LOGIN_UI/btnLogin");
-        }
+            LogIn(name, password);
+        return LoadVideos();
+    }
+
+    /// <summary>
+    /// After a login: skips the tutorial (when it shows), then a second on the video panel.
+    /// Returns that screen.
+    /// </summary>
+    protected static string LoadVideos()
+    {
         Assert.True(RunUntil(() => Shows("Canvas/LOAD_INFO_UI") || Shows("Canvas/VIDEO_UI")), Screen);
         if (Shows("Canvas/LOAD_INFO_UI/tutorialGO/buttonSkip"))
             Do("click Canvas/LOAD_INFO_UI/tutorialGO/buttonSkip");

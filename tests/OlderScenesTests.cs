@@ -25,16 +25,6 @@ public abstract class OlderSceneTest : AppTest
     protected static string Scene => SceneManager.GetActiveScene().name;
 
     protected static T Get<T>(string path) => EngineHost.Find(path).GetComponent<T>();
-
-    // The lines printed while act runs (the log, the host's callbacks).
-    protected static string Printed(Action act)
-    {
-        TextWriter screen = Console.Out;
-        var printed = new StringWriter();
-        Console.SetOut(printed);
-        try { act(); } finally { Console.SetOut(screen); }
-        return printed.ToString();
-    }
 }
 
 public class OlderScenesTests : OlderSceneTest

@@ -1,6 +1,5 @@
 // Issue 7: the splash, log in and sign up in the main scene, played from the start.
 using System;
-using System.IO;
 using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
@@ -17,13 +16,6 @@ public class SplashLoginSignUpTests : AppTest
     {
         Assert.True(RunUntil(() => Shows("Canvas/SPLASH_UI/btnStart")), Screen);
         return Do("click Canvas/SPLASH_UI/btnStart");
-    }
-
-    static string LogIn(string name, string password)
-    {
-        Do("type " + Login + "inputUserName " + name);
-        Do("type " + Login + "inputPassword " + password);
-        return Do("click " + Login + "btnLogin");
     }
 
     static string Fill(string name, string email, string password, string confirm)
@@ -43,12 +35,7 @@ public class SplashLoginSignUpTests : AppTest
         Assert.True(RunUntil(() => Shows("Canvas/SPLASH_UI/btnStart")), Screen);
         Assert.True(RunUntil(() => StartTextAlpha > 0.9f, 2) && RunUntil(() => StartTextAlpha < 0.1f, 2));
 
-        TextWriter console = Console.Out;
-        var log = new StringWriter();
-        Console.SetOut(log);
-        try { Do("click Canvas/SPLASH_UI/btnStart"); }
-        finally { Console.SetOut(console); }
-        Assert.Contains("Audio plays: click", log.ToString());
+        Assert.Contains("Audio plays: click", Printed(() => Do("click Canvas/SPLASH_UI/btnStart")));
         Assert.True(Shows("Canvas/LOGIN_UI"), Screen);
         LogIn("ana", "ana123");
         Assert.True(Shows("Canvas/LOAD_INFO_UI"), Screen);

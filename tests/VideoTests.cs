@@ -139,13 +139,8 @@ public class VideoTests : AppTest
         Do("click " + V + "btnProfile");
         Do("click Canvas/PROFILE_UI/btnLogout");
         Do("click Canvas/Popup/btnConfirm");
-        Do("type Canvas/LOGIN_UI/inputUserName " + name);
-        Do("type Canvas/LOGIN_UI/inputPassword " + password);
-        Do("click Canvas/LOGIN_UI/btnLogin");
-        if (Shows("Canvas/LOAD_INFO_UI/tutorialGO/buttonSkip"))
-            Do("click Canvas/LOAD_INFO_UI/tutorialGO/buttonSkip");
-        Assert.True(RunUntil(() => Shows("Canvas/VIDEO_UI")), Screen);
-        return Do("wait 1");
+        LogIn(name, password);
+        return LoadVideos();
     }
 
     [Fact]
