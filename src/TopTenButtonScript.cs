@@ -35,8 +35,9 @@ public class TopTenButtonScript : MonoBehaviour
     }//end of start
 
     /// <summary>
-    /// Thumbnails are cached per rank, not per video. pos 0 is saved as "top.png1", pos 4 as
-    /// "top.png5". Once a file exists for a rank it is never downloaded again.
+    /// Thumbnails are cached by the picture's file name: ".../profile33.png" is saved as
+    /// "topprofile33.png". Once a file exists for a picture it is never downloaded again; a failed
+    /// download is not saved.
     /// </summary>
     IEnumerator ChangeImageCo (string route, int pos)
     {
@@ -45,7 +46,7 @@ public class TopTenButtonScript : MonoBehaviour
 
         var directoryURL1 = Path.Combine (Application.persistentDataPath);
 
-        if (!File.Exists (Path.Combine (Path.Combine (directoryURL1), ("top.png" + (pos + 1))))) {
+        if (!File.Exists (Path.Combine (Path.Combine (directoryURL1), ("top" + Path.GetFileName (route))))) {
             var directoryURL = Path.Combine (Application.persistentDataPath);//getting directory file url
 
             Debug.Log (directoryURL);
@@ -62,18 +63,22 @@ public class TopTenButtonScript : MonoBehaviour
             }
 
             Debug.Log (route);
+            if (www.error != null) {
+                Debug.Log (www.error);
+                yield break;
+            }
 
             int p = pos + 1;
 
             Debug.Log ("Success x = " + p);
 
             // a (png) file is saved.
-            string fileName = "top.png" + p;
+            string fileName = "top" + Path.GetFileName (route);
             // The file must be written before the request below reads it back.
             File.WriteAllBytes (Path.Combine (directoryURL, fileName), www.bytes);
         }//checking for file existence ends here
 
-        route1 = "top.png" + pos1;
+        route1 = "top" + Path.GetFileName (route);
 
         // Always loads from the cached file, never from route directly.
         using (uwr = UnityWebRequestTexture.GetTexture (GetFileLocation (route1))) {

@@ -1,6 +1,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Globalization;
 using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.Networking;
@@ -68,14 +69,14 @@ public class TopTenScrollList : MonoBehaviour
              // Split the response into records
             TopTenList = info.Split(';');
 
-            for (var i=0; i<=9; i++)
+            for (var i=0; i<=9 && i<TopTenList.Length-1; i++)
             {
                 userName = GetDataValue(TopTenList[i],"UserName:");
                 videoId = GetDataValue(TopTenList[i],"ID:");
                 userPicture= GetDataValue(TopTenList[i],"Picture:");
-                valScore = float.Parse(GetDataValue(TopTenList[i],"Score:"));
+                valScore = float.Parse(GetDataValue(TopTenList[i],"Score:"), CultureInfo.InvariantCulture);
                 numVotes = Convert.ToInt32(GetDataValue(TopTenList[i],"Votes:"));
-                fill = valScore / float.Parse(GetDataValue(TopTenList[1],"SumTotal:"));
+                fill = valScore / float.Parse(GetDataValue(TopTenList[i],"SumTotal:"), CultureInfo.InvariantCulture);
 
                 GameObject newTopTenButton = buttonObjectPool.GetObject();
                 newTopTenButton.transform.SetParent (contentPanel);

@@ -46,6 +46,8 @@ public class UploadServerScript : MonoBehaviour {
         else
         {
             Debug.Log("Open file error: "+localFile.error);
+            Uploading.SetActive (false);
+            buttonsUpload.SetActive (true);
             yield break; 
             //EXITS EARLY if error
         }
@@ -65,6 +67,12 @@ public class UploadServerScript : MonoBehaviour {
         Debug.Log ("5555555555555555555555555555555555555555555555555555555555555555555555555555");
 
         Uploading.SetActive (false);
+        if (www.isNetworkError || www.isHttpError)
+        {
+            Debug.Log (www.error);
+            buttonsUpload.SetActive (true);
+            yield break;
+        }
         Uploading2.SetActive (true);
         yield return new WaitForSeconds (4);
         Uploading2.SetActive (false);

@@ -91,7 +91,7 @@ public class UserVideoBehaviour : MonoBehaviour
     public void CommentsByButton ()
     {
 
-        PlayerPrefs.SetString ("Video_Id", userId);
+        PlayerPrefs.SetString ("Video_Id", PlayerPrefs.GetString ("videoid_pass"));
         PlayerPrefs.SetString ("Video_Thumbnail", PlayerPrefs.GetString ("picture_pa"));
         PlayerPrefs.SetString ("Votes", PlayerPrefs.GetString ("votes"));
         PlayerPrefs.SetString ("Back_Route", "NewUIExample");
@@ -100,8 +100,8 @@ public class UserVideoBehaviour : MonoBehaviour
 
     IEnumerator Delay ()
     {
-        // Each call adds the listener again, so repeated calls register visitProfile more than
-        // once.
+        // The listener is taken off first, so repeated calls register visitProfile once.
+        profile.GetComponent<Button> ().onClick.RemoveListener (visitProfile);
         profile.GetComponent<Button> ().onClick.AddListener (visitProfile);
         StartCoroutine (SetData (PlayerPrefs.GetString ("url_pass"), PlayerPrefs.GetString ("userid_pass"), PlayerPrefs.GetString ("picture_pass"), PlayerPrefs.GetString ("picture_pa"), PlayerPrefs.GetString ("votes")));
 

@@ -69,14 +69,14 @@ public class videoprofilebutton : MonoBehaviour
         {
             Directory.CreateDirectory(folderPath);
         }
-        string url = "videoimage.png" + c;
+        string url = "videoimage" + Path.GetFileName(route);
         string fullPath = Path.Combine(folderPath, url);
-        if (!File.Exists(fullPath))
+        if (!File.Exists(fullPath) && www.error == null)
         {
             File.WriteAllBytes(fullPath, www.bytes);
             Debug.Log("Download video image " + fullPath);
         }
-        string urlRoute = userRoute + "/" + "videoimage.png" + c;
+        string urlRoute = userRoute + "/" + url;
         video.GetComponent<Image>().preserveAspect = true;
         for (int i = 0; i <= b; i++)
         {

@@ -32,8 +32,11 @@ public class OlderScenesMediaTests : OlderSceneTest
         Start("ScriptGallery");
         Assert.Contains(Gallery + "VideoWait [video 1.0/3.0s playing]", Do("call ScriptGallery/ScriptGallery Play"));
         Do("call ScriptGallery/ScriptGallery takePicture");
-        Assert.Contains(Gallery + "RawVideo/Messtext \"Uploading your picture...\"", Do("wait 0"));
-        Assert.True(File.Exists(Path.Combine(data, "NGallery", "My img {0}.png")));
+        // The upload reads the picture from the phone's DCIM folder, which isn't here: an error, no loader.
+        string screen = Do("wait 0");
+        Assert.Contains(Gallery + "upload_text \"Existio un error", screen);
+        Assert.DoesNotContain("RawVideo", screen);
+        Assert.True(File.Exists(Path.Combine(data, "NGallery", "My img.png")));
         Assert.Equal("32/images/profile/profile32.png", Store.Users.Find(u => u.Id == 32).Picture);
         Do("call ScriptGallery/ScriptGallery PickImage2");
         Assert.Equal(File.ReadAllBytes(Path.Combine(Application.dataPath, "bob.jpg")), File.ReadAllBytes(Store.Full("32/images/profile/profile.jpg")));
@@ -61,10 +64,29 @@ public class OlderScenesMediaTests : OlderSceneTest
     }
 
     [Fact]
+    public void ClipThatFailsToUploadGivesTheButtonsBack()
+    {
+        const string s = "UploadServerScript/UploadServerScript";
+        string clip = Path.Combine(data, "clip.mp4"), server = Environment.GetEnvironmentVariable("SERVER_URL");
+        int videos = Store.Videos.Count;
+        Keep("User_ID", 33, "path_video", clip);
+        Start("UploadServerScript");
+        Assert.DoesNotContain("Uploading", Do("call " + s + " UploadEvent")); // no clip at the path
+        Assert.True(Shows(s + "/buttonsUpload"));
+        File.WriteAllBytes(clip, new byte[] { 1, 2, 3 });
+        Environment.SetEnvironmentVariable("SERVER_URL", "http://127.0.0.1:9");
+        string screen = Do("call " + s + " UploadEvent");
+        Environment.SetEnvironmentVariable("SERVER_URL", server);
+        Assert.DoesNotContain("Uploading", screen);
+        Assert.True(Shows(s + "/buttonsUpload"));
+        Assert.Equal(videos, Store.Videos.Count);
+    }
+
+    [Fact]
     public void VideoOverlayShowsTheUploaderAndItsButtons()
     {
         const string overlay = "UserVideoBehaviour/UserVideoBehaviour/";
-        Keep("userid_pass", "33", "picture_pass", H + "33/images/profile/profile33.png", "votes", "15", "picture_pa", H + "33/videos/t103.png");
+        Keep("userid_pass", "33", "videoid_pass", "103", "picture_pass", H + "33/images/profile/profile33.png", "votes", "15", "picture_pa", H + "33/videos/t103.png");
         Assert.Contains(overlay + "UserProfile [image none]", Start("UserVideoBehaviour"));
         Assert.Contains(overlay + "UserProfile [image profile33.png", Do("call UserVideoBehaviour/UserVideoBehaviour AppersEvents"));
         Assert.DoesNotContain("[button]", Screen);
@@ -79,8 +101,8 @@ public class OlderScenesMediaTests : OlderSceneTest
 
         Start("UserVideoBehaviour");
         Do("call UserVideoBehaviour/UserVideoBehaviour CommentsByButton");
-        Assert.Equal(("VideoCommentsPreview", "15", H + "33/videos/t103.png", "NewUIExample"),
-            (Scene, Pref("Votes"), Pref("Video_Thumbnail"), Pref("Back_Route")));
+        Assert.Equal(("VideoCommentsPreview", "103", "15", H + "33/videos/t103.png", "NewUIExample"),
+            (Scene, Pref("Video_Id"), Pref("Votes"), Pref("Video_Thumbnail"), Pref("Back_Route")));
     }
 
     [Fact]
@@ -91,12 +113,18 @@ public class OlderScenesMediaTests : OlderSceneTest
         string screen = Do("call videoprofilebutton/videoprofilebutton Setup 108 " + H + "32/videos/t108.png E 7 "
             + H + "32/videos/v108.mp4 0 1 videoprofilebutton/VideoPreviewScrollList");
         Assert.Contains("videoprofilebutton/videoprofilebutton/VideoFrame [image frameE", screen);
-        Assert.Contains("videoprofilebutton/videoprofilebutton/VideoFrame/VideoImage [image videoimage.png1", screen);
+        Assert.Contains("videoprofilebutton/videoprofilebutton/VideoFrame/VideoImage [image videoimaget108.png", screen);
         Assert.Contains("videoprofilebutton/videoprofilebutton/votos \"7 votes\"", screen);
-        Assert.True(File.Exists(Path.Combine(data, "eve's profile", "videoimage.png1")));
+        Assert.True(File.Exists(Path.Combine(data, "eve's profile", "videoimaget108.png")));
         Do("click videoprofilebutton/videoprofilebutton");
         Assert.Equal(("VideoCommentsPreview", "108", "7", H + "32/videos/v108.mp4", "Profile"),
             (Scene, Pref("Video_Id"), Pref("Votes"), Pref("Video_Preview"), Pref("Back_Route")));
+
+        // Rebuilt with another video in the same place, the button shows that video's picture.
+        File.Copy(Path.Combine(Application.dataPath, "bob.jpg"), Store.Full("32/videos/t102.png"), true);
+        Start("videoprofilebutton");
+        Assert.Contains("VideoImage [image videoimaget102.png 64x64]", Do("call videoprofilebutton/videoprofilebutton Setup 102 " + H
+            + "32/videos/t102.png E 9 " + H + "32/videos/v102.mp4 0 1 videoprofilebutton/VideoPreviewScrollList"));
     }
 
     [Fact]

@@ -190,7 +190,7 @@ public class OlderScenesTests : OlderSceneTest
         Assert.Contains(rows + "Row(Clone)/userName \"eve\"", screen);
         Assert.Contains(rows + "Row(Clone)/numberVotes \"15 votes\"", screen);
         Assert.Contains(rows + "Row(Clone)/StarsFill [image none fill 0.91]", screen);
-        Assert.Contains(rows + "Row(Clone)#10/videoImage [image top.png10", screen);
+        Assert.Contains(rows + "Row(Clone)#10/videoImage [image topprofile36.png", screen);
         Assert.Equal(new[] { Color.yellow, Color.red, Color.red, Color.cyan }, Enumerable.Range(1, 4)
             .Select(i => Get<Button>(rows + "Row(Clone)" + (i > 1 ? "#" + i : "") + "/topTenBtn").colors.normalColor));
         Do("click " + rows + "Row(Clone)#2/topTenBtn");
@@ -203,6 +203,23 @@ public class OlderScenesTests : OlderSceneTest
         Start("TopTen");
         Do("call TopTen/TopTenScrollList BackScene");
         Assert.Equal("NewUIExample", Scene);
+    }
+
+    [Fact]
+    public void TopTenRowsShowTheirOwnPicturesAndFewerThanTen()
+    {
+        const string row = "TopTen/TopTenScrollList/contentPanel/Row(Clone)/";
+        string eve = Store.Full("33/images/profile/profile33.png");
+        File.Move(eve, eve + ".gone"); // the first row's picture fails to load, then comes back
+        Assert.Contains(row + "videoImage [image none]", Start("TopTen"));
+        File.Move(eve + ".gone", eve);
+        Assert.Contains(row + "videoImage [image topprofile33.png 16x16]", Do("call TopTen/TopTenScrollList Search"));
+        Store.Videos.RemoveAll(v => v.Id != 102); // bob's clip alone takes the first row, with a new picture
+        File.Copy(Path.Combine(Application.dataPath, "bob.jpg"), Store.Full(Store.Users.Find(u => u.Id == 32).Picture = "32/bob.jpg"));
+        string screen = Do("call TopTen/TopTenScrollList Search");
+        Assert.Contains(row + "userName \"bob\"", screen);
+        Assert.Contains(row + "videoImage [image topbob.jpg 64x64]", screen);
+        Assert.DoesNotContain("Row(Clone)#2", screen);
     }
 
     [Fact]

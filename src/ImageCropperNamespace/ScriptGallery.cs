@@ -97,6 +97,13 @@ namespace ImageCropperNamespace
 
         void Update()
         {
+            if (Input.GetKeyDown(KeyCode.Escape))
+            {
+
+                SceneManager.LoadScene(PlayerPrefs.GetString("Back_Route"));
+
+            }
+
             if (!camAvailable)
             {
 
@@ -111,13 +118,6 @@ namespace ImageCropperNamespace
 
             int orient = -frontCam.videoRotationAngle;
             webcam.rectTransform.localEulerAngles = new Vector3(0, 180, orient);
-
-            if (Input.GetKeyDown(KeyCode.Escape))
-            {
-
-                SceneManager.LoadScene(PlayerPrefs.GetString("Back_Route"));
-
-            }
         }
 
         public void takePicture()
@@ -136,20 +136,20 @@ namespace ImageCropperNamespace
 
         private IEnumerator TakeScreenshotAndSave()
         {
-            var path = "/storage/emulated/0/DCIM/GalleryTest/" + "My img {0}.png";
+            var path = "/storage/emulated/0/DCIM/GalleryTest/" + "My img.png";
             panel.SetActive(false);
 
             yield return new WaitForEndOfFrame();
 
             Texture2D ss = new Texture2D(Screen.width, Screen.height, TextureFormat.RGB24, false);
-            ss.ReadPixels(new Rect(0, 0, Screen.width, Screen.height + 1000), 0, 0);
+            ss.ReadPixels(new Rect(0, 0, Screen.width, Screen.height), 0, 0);
             ss.Apply();
 
             if (File.Exists(path))
             {
                 File.Delete(path);
             }
-            Debug.Log("Permission result: " + NativeGallery.SaveImageToGallery(ss, "GalleryTest", "My img {0}.png", null));
+            Debug.Log("Permission result: " + NativeGallery.SaveImageToGallery(ss, "GalleryTest", "My img.png", null));
 
             String Url;
             if (PlayerPrefs.GetInt("User_Picture") == 1)
@@ -243,6 +243,8 @@ namespace ImageCropperNamespace
             else
             {
                 Debug.Log("Open file error: " + localFile.error);
+                RawVideo.SetActive(false);
+                upload_text.text = "Existio un error" + localFile.error;
                 yield break; // stop the coroutine here
             }
 
