@@ -31,7 +31,7 @@ public class FollowScrollList : MonoBehaviour
 
     void Update()
     {
-        if (Input.GetKey(KeyCode.Escape))
+        if (Input.GetKeyDown(KeyCode.Escape))
         {
             BackScene();
         }

@@ -149,7 +149,7 @@ public class LoadingInfoPlayer : MonoBehaviour
 
         yield return bannerData;
 
-        if (bannerData.text != "No event") {
+        if (bannerData.text != "No event" && string.IsNullOrEmpty(bannerData.error)) {
             PlayerPrefs.SetString("Banner_Img", bannerData.text);
         }
 
@@ -160,6 +160,7 @@ public class LoadingInfoPlayer : MonoBehaviour
 
     private string GetDataValue(string data, string index)
     {
+        if (!data.Contains(index)) return "";
         string value = data.Substring(data.IndexOf(index) + index.Length);
         if (value.Contains("|")) value = value.Remove(value.IndexOf("|"));
         return value;

@@ -31,7 +31,7 @@ public class Login : MonoBehaviour
 
         Debug.Log(www.text);
                
-        if (www.text == "Fallo Login")
+        if (www.text == "Fallo Login" || !string.IsNullOrEmpty(www.error))
         {
             Messages.text = "Incorrect username or password!";
         }
@@ -64,7 +64,7 @@ public class Login : MonoBehaviour
 
         Debug.Log(www.downloadHandler.text);
 
-        if (www.downloadHandler.text == "Incorrect" || www.downloadHandler.text.Length > 100)
+        if (www.downloadHandler.text == "Incorrect" || www.downloadHandler.text.Length > 100 || www.isNetworkError)
         {
             error.SetActive(true);
         }

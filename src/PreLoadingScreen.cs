@@ -89,7 +89,7 @@ public class PreLoadingScreen : MonoBehaviour
        
         yield return bannerData; 
 
-        if (bannerData.text != "No event") {
+        if (bannerData.text != "No event" && string.IsNullOrEmpty(bannerData.error)) {
             PlayerPrefs.SetString("Banner_Img", bannerData.text);
         }
         
@@ -105,6 +105,7 @@ public class PreLoadingScreen : MonoBehaviour
 
     private string GetDataValue(string data, string index)
     {
+        if (!data.Contains(index)) return "";
         string value = data.Substring(data.IndexOf(index) + index.Length);
         if (value.Contains("|")) value = value.Remove(value.IndexOf("|"));
         return value;

@@ -148,7 +148,7 @@ public class ProfileManager : MonoBehaviour
             string pathPic = Path.Combine(PathDir, namePic);
             // An existing file is never overwritten, so a changed picture on the server is not
             // shown on the main image until the saved file is removed.
-            if (!File.Exists(pathPic))
+            if (!File.Exists(pathPic) && string.IsNullOrEmpty(wwwPofPic.error))
             {
   
                 Debug.Log("Download profile image");
@@ -199,7 +199,7 @@ public class ProfileManager : MonoBehaviour
 
         string namePicc = "background.png";
         string pathPicc = Path.Combine(PathDirr, namePicc);
-        if (!File.Exists(pathPicc))
+        if (!File.Exists(pathPicc) && string.IsNullOrEmpty(www.error))
         {
             
             File.WriteAllBytes(pathPicc, www.bytes);
@@ -339,7 +339,8 @@ public class ProfileManager : MonoBehaviour
 
         // The count comes from the first record, and records 0 to numVideos-1 are read, so the
         // first record carries both the count and the first video.
-        int numVideos = System.Convert.ToInt32(GetDataValue(videosUser[0], "NumVideos:"));
+        int numVideos;
+        int.TryParse(GetDataValue(videosUser[0], "NumVideos:"), out numVideos);
         Debug.Log("numVideos :  " + numVideos);
 
 
@@ -353,10 +354,9 @@ public class ProfileManager : MonoBehaviour
         for (int i = 0; i <= numVideos - 1; i++)
         {
             string thumbnailURL = GetDataValue(videosUser[i], "Picture:");
-            route = GetDataValue(videosUser[i], "Url:");
+            string route = GetDataValue(videosUser[i], "Url:");
 
-            // route is a field, so every listener reads its value at click time, which is the last
-            // video's Url.
+            // route is declared in each pass, so every listener keeps its own video's Url.
             videosPreviews[i].GetComponent<Button>().onClick.AddListener(() => OnPressWithVideo(thumbnailURL, route));
 
             WWW www = new WWW(GetDataValue(videosUser[i], "Picture:"));
@@ -430,7 +430,7 @@ public class ProfileManager : MonoBehaviour
     {
 
         PlayerPrefs.SetString("Video_Preview", content);
-        PlayerPrefs.SetString("Video_Id", username);
+        PlayerPrefs.SetString("Video_Id", idVideo);
         
         PlayerPrefs.SetString("Back_Route", "Profile");
         SceneManager.LoadScene("VideoCommentsPreview");

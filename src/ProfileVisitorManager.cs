@@ -94,7 +94,7 @@ public class ProfileVisitorManager : MonoBehaviour
 
         Debug.Log("Resultado:"+ profileDataString);
         usrName.text = GetDataValue(profileDataString, "UserName:");
-        PlayerPrefs.SetString("User_Name_Visitor", username);
+        PlayerPrefs.SetString("User_Name_Visitor", usrName.text);
         profilepic = GetDataValue(profileDataString, "BackgroundPic:");
 
         profileBio.text = GetDataValue(profileDataString, "Bio:");
@@ -180,11 +180,13 @@ public class ProfileVisitorManager : MonoBehaviour
         }
         else
         {
-            Debug.Log("Error al Agregar");
+            followBtn.SetActive(false);
+            followingText.SetActive(true);
         }
 
         // Runs whatever the follow result, including after a failed add.
         StartCoroutine(ProfileInfoCharge());
+        StartCoroutine(ProfilePostCharge());
 
         
     }
@@ -207,7 +209,7 @@ public class ProfileVisitorManager : MonoBehaviour
     {
 
         PlayerPrefs.SetString("Video_Preview", content);
-        PlayerPrefs.SetString("Video_Id", username);
+        PlayerPrefs.SetString("Video_Id", idVideo);
         PlayerPrefs.SetString("Back_Route", "ProfileVisitor");
         
         SceneManager.LoadScene("PreviewVideo");
@@ -266,6 +268,7 @@ public class ProfileVisitorManager : MonoBehaviour
 
     string GetDataValue(string data, string index)
     {
+        if (!data.Contains(index)) return "";
         string value = data.Substring(data.IndexOf(index) + index.Length);
         if (value.Contains("|")) value = value.Remove(value.IndexOf("|"));
         return value;

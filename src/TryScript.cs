@@ -84,7 +84,7 @@ public class TryScript : MonoBehaviour
         BannerInfoUrl = PlayerPrefs.GetString ("Domain") + "/admin/infobanner";
         WWW bannerData = new WWW(BannerInfoUrl);
         yield return bannerData;
-        if (bannerData.text != "No event") 
+        if (bannerData.text != "No event" && string.IsNullOrEmpty(bannerData.error))
             PlayerPrefs.SetString ("Banner_Img", bannerData.text);
 
         Debug.Log ("La imagen Banner:" + PlayerPrefs.GetString ("Banner_Img"));
@@ -96,7 +96,7 @@ public class TryScript : MonoBehaviour
     { 
         WWW domainData = new WWW(DomainInfoUrl);
         yield return domainData;
-        if (domainData.text != "No domain")
+        if (domainData.text != "No domain" && string.IsNullOrEmpty(domainData.error))
             PlayerPrefs.SetString ("Domain", domainData.text);
         
         Debug.Log ("Dominio nuevo apuntado: " + PlayerPrefs.GetString ("Domain"));
@@ -115,6 +115,8 @@ public class TryScript : MonoBehaviour
     // Get a value using an specific index from a long string data
     private string GetDataValue(string data, string index)
     {
+        if (!data.Contains(index))
+            return "";
         string value = data.Substring(data.IndexOf(index)+index.Length);
         if (value.Contains("|"))
             value = value.Remove (value.IndexOf("|"));

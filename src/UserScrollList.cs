@@ -38,7 +38,7 @@ public class UserScrollList : MonoBehaviour
  
     void Update()
     {
-        if (Input.GetKey(KeyCode.Escape))
+        if (Input.GetKeyDown(KeyCode.Escape))
         {
             BackScene ();
         }
@@ -130,6 +130,7 @@ public class UserScrollList : MonoBehaviour
                     newButton.transform.SetParent (contentPanel);
 
                     Debug.Log ("numFollowCheck1  :  " + numFollowCheck);
+                    followVerify = "No";
                     for (var j=0; j < numFollowCheck; j++) {
                         if (GetDataValue (FollowList [j], "UserId:") == GetDataValue (UsersList [i], "ID:")) {
                             followVerify = "Yes";

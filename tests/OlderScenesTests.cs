@@ -29,6 +29,14 @@ public abstract class OlderSceneTest : AppTest
 
 public class OlderScenesTests : OlderSceneTest
 {
+    // What act does with the server away (a dead port), as without a network.
+    static string Offline(Func<string> act)
+    {
+        string server = Environment.GetEnvironmentVariable("SERVER_URL");
+        Environment.SetEnvironmentVariable("SERVER_URL", "http://127.0.0.1:9");
+        try { return act(); } finally { Environment.SetEnvironmentVariable("SERVER_URL", server); }
+    }
+
     [Fact]
     public void IntroPlaysAndLoadsIntroApp3SecondsAfterItsEnd()
     {
@@ -55,6 +63,11 @@ public class OlderScenesTests : OlderSceneTest
         Assert.Equal(H + "33/images/background/background33.png", Pref("User_Background_Picture"));
         Assert.False(PlayerPrefs.HasKey("User_Biography"));
         Assert.False(PlayerPrefs.HasKey("Banner_Img"));
+
+        // Without a network the kept user still reaches the main scene, and the domain stays.
+        string domain = Pref("Domain");
+        Offline(() => Start(scene));
+        Assert.Equal(("NewUIExample", domain), (Scene, Pref("Domain")));
     }
 
     [Fact]
@@ -72,6 +85,10 @@ public class OlderScenesTests : OlderSceneTest
         Assert.Equal("NewUIExample", Scene);
 
         Start("IntroApp");
+        Do("type IntroApp/Login/usr ana");
+        Do("type IntroApp/Login/psswd ana123");
+        Assert.Contains("IntroApp/Login/error \"Incorrect username or password!\"", Offline(() => Do("call IntroApp/Login LogIn")));
+        Assert.Equal(("IntroApp", 31), (Scene, PlayerPrefs.GetInt("User_ID")));
         Do("call IntroApp/Login Skip");
         Assert.Equal(12, PlayerPrefs.GetInt("User_ID"));
         Assert.Equal("NewUIExample", Scene);
@@ -86,6 +103,9 @@ public class OlderScenesTests : OlderSceneTest
         Assert.Equal(("bob", "2", "2", "2"), (Pref("User_Name"), Pref("User_Followers"), Pref("User_Following"), Pref("User_Posts")));
         Assert.Equal(H + "32/images/profile/profile32.png", Pref("User_Profile_Picture"));
         Assert.Equal(H + "events/image1.png", Pref("Banner_Img"));
+
+        Offline(() => Start("LoadInfoPlayer"));
+        Assert.Equal("NewUIExample", Scene);
     }
 
     [Fact]
@@ -111,9 +131,23 @@ public class OlderScenesTests : OlderSceneTest
         Assert.True(File.Exists(Path.Combine(data, "leo's profile", "background.png")));
 
         Do("click Profile/ProfileManager/Preview1");
-        Assert.Equal(("VideoCommentsPreview", H + "36/videos/t112.png", "Profile"), (Scene, Pref("Video_Preview"), Pref("Back_Route")));
+        Assert.Equal(("VideoCommentsPreview", H + "36/videos/t112.png", H + "36/videos/v112.mp4", "Profile"),
+            (Scene, Pref("Video_Preview"), Pref("Video_Id"), Pref("Back_Route")));
         Start("Profile");
         Do("click Profile/ProfileManager/Preview3");
+        Assert.Equal("AugmentedMenu", Scene);
+
+        // A picture that fails to download is not saved, so the next start saves and shows the right one.
+        Directory.Delete(Path.Combine(data, "leo's profile"), true);
+        Keep("User_Profile_Picture", H + "36/images/profile/gone.png");
+        Start("Profile");
+        Keep("User_Profile_Picture", H + "36/images/profile/profile36.png");
+        Assert.Contains("Profile/ProfileManager/profileUsrImage [image profile.png 16x16]", Start("Profile"));
+
+        // With no videos every cell opens recording.
+        Store.Videos.RemoveAll(v => v.Owner == 36);
+        Start("Profile");
+        Do("click Profile/ProfileManager/Preview1");
         Assert.Equal("AugmentedMenu", Scene);
     }
 
@@ -147,8 +181,12 @@ public class OlderScenesTests : OlderSceneTest
         foreach (string shown in new[] { "usrName \"dan\"", "nFollowers \"1 Followers\"", "nPost \"2 Posts\"", "followBtn \"Follow\" [button]",
             "profileUsrImage [image profile34.png", "profileBackGround [image background34.png", "banner [image image1.png" })
             Assert.Contains("ProfileVisitor/ProfileVisitorManager/" + shown, screen);
-        Do("click ProfileVisitor/ProfileVisitorManager/followBtn");
+        Assert.Equal("dan", Pref("User_Name_Visitor"));
+        screen = Do("click ProfileVisitor/ProfileVisitorManager/followBtn");
         Assert.Contains((31, 34), Store.Follows);
+        Assert.Contains("ProfileVisitor/ProfileVisitorManager/followingText \"Following\"", screen);
+        Assert.Contains("ProfileVisitor/ProfileVisitorManager/nFollowers \"2 Followers\"", screen);
+        Assert.DoesNotContain("followBtn", screen);
         Do("call ProfileVisitor/ProfileVisitorManager pressFollowers");
         Assert.Equal(("MenuFollowerAndFollowing", "1", "34", "ProfileVisitor"), (Scene, Pref("Follow_Type"), Pref("Follow_ID"), Pref("Back_Route")));
 
