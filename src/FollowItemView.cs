@@ -96,7 +96,6 @@ public class FollowItemView : MonoBehaviour
             PlayerPrefs.SetString("Profile_Visitor", visitorID);
             AppManager.Instance.userController.SetVisitorID(visitorID);
             callback?.Invoke();
-            callback = null;
         });
     }
 

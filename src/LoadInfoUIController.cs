@@ -124,25 +124,29 @@ public class LoadInfoUIController : UIBaseController
             yield return null;
         }
 
-        PlayerPrefs.SetString("User_Name", UserDataController.Parse(profileData.text, "UserName:"));
-        PlayerPrefs.SetString("User_Age", UserDataController.Parse(profileData.text, "Age:"));
+        // A failed request leaves the stored profile as it is.
+        if (string.IsNullOrEmpty(profileData.error))
+        {
+            PlayerPrefs.SetString("User_Name", UserDataController.Parse(profileData.text, "UserName:"));
+            PlayerPrefs.SetString("User_Age", UserDataController.Parse(profileData.text, "Age:"));
 
-        if (UserDataController.Parse(profileData.text, "ProfilePic:") != "vacio")
-        {
-            PlayerPrefs.SetString("User_Profile_Picture", UserDataController.Parse(profileData.text, "ProfilePic:"));
-        }
-        if (UserDataController.Parse(profileData.text, "BackgroundPic:") != "vacio")
-        {
-            PlayerPrefs.SetString("User_Background_Picture", UserDataController.Parse(profileData.text, "BackgroundPic:"));
-        }
-        if (UserDataController.Parse(profileData.text, "Bio:") != "vacio")
-        {
-            PlayerPrefs.SetString("User_Biography", UserDataController.Parse(profileData.text, "Bio:"));
-        }
+            if (UserDataController.Parse(profileData.text, "ProfilePic:") != "vacio")
+            {
+                PlayerPrefs.SetString("User_Profile_Picture", UserDataController.Parse(profileData.text, "ProfilePic:"));
+            }
+            if (UserDataController.Parse(profileData.text, "BackgroundPic:") != "vacio")
+            {
+                PlayerPrefs.SetString("User_Background_Picture", UserDataController.Parse(profileData.text, "BackgroundPic:"));
+            }
+            if (UserDataController.Parse(profileData.text, "Bio:") != "vacio")
+            {
+                PlayerPrefs.SetString("User_Biography", UserDataController.Parse(profileData.text, "Bio:"));
+            }
 
-        PlayerPrefs.SetString("User_Followers", UserDataController.Parse(profileData.text, "Followers:"));
-        PlayerPrefs.SetString("User_Following", UserDataController.Parse(profileData.text, "Following:"));
-        PlayerPrefs.SetString("User_Posts", UserDataController.Parse(profileData.text, "Posts:"));
+            PlayerPrefs.SetString("User_Followers", UserDataController.Parse(profileData.text, "Followers:"));
+            PlayerPrefs.SetString("User_Following", UserDataController.Parse(profileData.text, "Following:"));
+            PlayerPrefs.SetString("User_Posts", UserDataController.Parse(profileData.text, "Posts:"));
+        }
 
         appManager.loaderUIController.ShowLoader(false);
         yield return new WaitUntil(() => !appManager.transitionUIController.isInTransition);
@@ -192,19 +196,23 @@ public class LoadInfoUIController : UIBaseController
         }
         var result = wwwProfile.downloadHandler.text;
 
-        // The server sends "vacio" for a field with no value, and it is stored as an empty string.
-        var profilePic = Data.Parse(result, "ProfilePic:");
-        var backgroundPic = Data.Parse(result, "BackgroundPic:");
-        var bio = Data.Parse(result, "Bio:");
+        // A failed request leaves the stored profile as it is.
+        if (string.IsNullOrEmpty(wwwProfile.error))
+        {
+            // The server sends "vacio" for a field with no value, and it is stored as an empty string.
+            var profilePic = Data.Parse(result, "ProfilePic:");
+            var backgroundPic = Data.Parse(result, "BackgroundPic:");
+            var bio = Data.Parse(result, "Bio:");
 
-        currentUser.UserName = Data.Parse(result, "UserName:");
-        currentUser.UserAge = Data.Parse(result, "Age:");
-        currentUser.UserProfilePicture = profilePic.Equals("vacio") ? "" : profilePic;
-        currentUser.UserBackgroungPicture = backgroundPic.Equals("vacio") ? "" : backgroundPic;
-        currentUser.UserBiography = bio.Equals("vacio") ? "" : bio;
-        currentUser.UserFollowers = Data.Parse(result, "Followers:");
-        currentUser.UserFollowing = Data.Parse(result, "Following:");
-        currentUser.UserPost = Data.Parse(result, "Posts:");
+            currentUser.UserName = Data.Parse(result, "UserName:");
+            currentUser.UserAge = Data.Parse(result, "Age:");
+            currentUser.UserProfilePicture = profilePic.Equals("vacio") ? "" : profilePic;
+            currentUser.UserBackgroungPicture = backgroundPic.Equals("vacio") ? "" : backgroundPic;
+            currentUser.UserBiography = bio.Equals("vacio") ? "" : bio;
+            currentUser.UserFollowers = Data.Parse(result, "Followers:");
+            currentUser.UserFollowing = Data.Parse(result, "Following:");
+            currentUser.UserPost = Data.Parse(result, "Posts:");
+        }
 
         //Parsing the votes
         Data.ParseVideoIDs(appManager.userController.votedIDs, currentUser.VideoIDList);
@@ -262,19 +270,18 @@ public class LoadInfoUIController : UIBaseController
             yield break;
         }
 
-        // Entries are separated by ';' and each holds "Key:" fields. A non-numeric NumVideos or
-        // UserId throws here.
+        // Entries are separated by ';' and each holds "Key:" fields.
         var data = result.Split(';');
         int dataLen = data.Length;
         int index = 0;
         for (int i = 0; i < dataLen; i++)
         {
-            // Empty entries, entries with zero NumVideos, excluded users and videos already voted
-            // on are skipped.
-            if (!string.IsNullOrEmpty(data[i]) && Convert.ToInt32(UserDataController.Parse(data[i], "NumVideos:")) != 0)
+            // Empty entries, entries with a missing, non-numeric or zero NumVideos or a missing or
+            // non-numeric UserId, excluded users and videos already voted on are skipped.
+            if (!string.IsNullOrEmpty(data[i]) && data[i].Contains("NumVideos:") && int.TryParse(UserDataController.Parse(data[i], "NumVideos:"), out int numVideos) && numVideos != 0)
             {
-                int userId = int.Parse(Data.Parse(data[i], "UserId:"));
-                if (!excludeID.Contains(userId))
+                int userId;
+                if (int.TryParse(Data.Parse(data[i], "UserId:"), out userId) && !excludeID.Contains(userId))
                 {
                     string videoID = Data.Parse(data[i], "Id:");
                     if (!appManager.userController.votedIDs.Contains(videoID))

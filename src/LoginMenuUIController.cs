@@ -89,7 +89,7 @@ public class LoginMenuUIController : UIBaseController
         string userName = loginMenuUIView.inputUserName.text;
         string password = loginMenuUIView.inputPassword.text;
 
-        if (string.IsNullOrEmpty(userName) && string.IsNullOrEmpty(password))
+        if (string.IsNullOrEmpty(userName) || string.IsNullOrEmpty(password))
         {
             loginMenuUIView.ShowError(true, TextConstants.ERROR_INCORRECT_PASSWORD);
         }
@@ -113,7 +113,7 @@ public class LoginMenuUIController : UIBaseController
 
         bool isLogin = false;
 
-        if (www.downloadHandler.text.Equals("Incorrect") || www.downloadHandler.text.Length > 100)
+        if (www.downloadHandler.text.Equals("Incorrect") || www.downloadHandler.text.Length > 100 || !int.TryParse(www.downloadHandler.text, out _))
         {
             loginMenuUIView.ShowError(true, TextConstants.ERROR_INCORRECT_PASSWORD);
         }

@@ -74,7 +74,7 @@ public class LoginMenuUIView : UIBaseView
             rectErrortPanel.DOSizeDelta(new Vector2(0f, 55f), 0.2f).OnComplete(() =>
             {
                 txtError.gameObject.SetActive(false);
-                rectErrortPanel.gameObject.SetActive(true);
+                rectErrortPanel.gameObject.SetActive(false);
             });
         }
     }

@@ -416,6 +416,11 @@ public class ProfileMenuUIController : UIBaseController
         WWW followersData = new WWW(AppConstants.APP_INFO_GETUSER_FOLLOW_URL, form);
         yield return followersData;
 
+        if (!string.IsNullOrEmpty(followersData.error))
+        {
+            yield break;
+        }
+
         string following = UserDataController.Parse(followersData.text.Split(';')[0], "NumFollow:");
 
         bool hasData = following != "n Registros";
@@ -430,6 +435,11 @@ public class ProfileMenuUIController : UIBaseController
         WWW profileData = new WWW(AppConstants.APP_INFO_GETUSER_FOLLOW_URL, form);
         yield return profileData;
 
+        if (!string.IsNullOrEmpty(profileData.error))
+        {
+            yield break;
+        }
+
         string followers = UserDataController.Parse(profileData.text.Split(';')[0], "NumFollow:");
 
         bool hasData = followers != "n Registros";
@@ -443,9 +453,15 @@ public class ProfileMenuUIController : UIBaseController
         WWW profileData = new WWW(AppConstants.APP_INFO_PROFILE_URL, form);
         yield return profileData;
 
+        // A failed request leaves the count as it is; a reply without a numeric count shows 0.
+        if (!string.IsNullOrEmpty(profileData.error))
+        {
+            yield break;
+        }
+
         string posts = UserDataController.Parse(profileData.text, "Posts:");
 
-        profileView.SetPost(int.Parse(posts));
+        profileView.SetPost(int.TryParse(posts, out int postCount) ? postCount : 0);
     }
 
     IEnumerator LoadUserBannerCoroutine()
@@ -579,25 +595,32 @@ public class ProfileMenuUIController : UIBaseController
 
         UnityWebRequest wwwProfile = UnityWebRequestTexture.GetTexture(profilepic);
         yield return wwwProfile.SendWebRequest();
-        Texture2D texProfile = DownloadHandlerTexture.GetContent(wwwProfile);
-
         float width = 0; float height = 0;
-        width = texProfile.width;
-        height = texProfile.height;
+        // A picture that cannot be downloaded is left out; the name and counts still load.
+        if (string.IsNullOrEmpty(wwwProfile.error))
+        {
+            Texture2D texProfile = DownloadHandlerTexture.GetContent(wwwProfile);
 
-        Sprite imgSprite = Sprite.Create(texProfile, new Rect(0, 0, width, height), new Vector2(0, 0));
-        profileView.SetImageProfile(imgSprite, width, height);
+            width = texProfile.width;
+            height = texProfile.height;
+
+            Sprite imgSprite = Sprite.Create(texProfile, new Rect(0, 0, width, height), new Vector2(0, 0));
+            profileView.SetImageProfile(imgSprite, width, height);
+        }
 
         UnityWebRequest wwwBG = UnityWebRequestTexture.GetTexture(bgPic);
         yield return wwwBG.SendWebRequest();
 
-        Texture2D texBg = DownloadHandlerTexture.GetContent(wwwBG);
+        if (string.IsNullOrEmpty(wwwBG.error))
+        {
+            Texture2D texBg = DownloadHandlerTexture.GetContent(wwwBG);
 
-        width = texBg.width;
-        height = texBg.height;
+            width = texBg.width;
+            height = texBg.height;
 
-        Sprite imgSpriteBG = Sprite.Create(texBg, new Rect(0, 0, width, height), new Vector2(0, 0));
-        profileView.SetImageBackground(imgSpriteBG, width, height);
+            Sprite imgSpriteBG = Sprite.Create(texBg, new Rect(0, 0, width, height), new Vector2(0, 0));
+            profileView.SetImageBackground(imgSpriteBG, width, height);
+        }
 
         if (callback != null)
         {
@@ -627,6 +650,12 @@ public class ProfileMenuUIController : UIBaseController
 
         yield return followData;
         string text = followData.text;
+
+        // A failed request or a follow the server did not add leaves the follow button.
+        if (!string.IsNullOrEmpty(followData.error) || text.Equals("No existen Registros"))
+        {
+            yield break;
+        }
 
         profileView.btnFollow.gameObject.SetActive(false);
         profileView.goFollowing.SetActive(true);

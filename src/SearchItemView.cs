@@ -48,10 +48,6 @@ public class SearchItemView : MonoBehaviour
         btnProfile.onClick.RemoveAllListeners();
     }
 
-    /// <summary>
-    /// The callback runs at most once: it is cleared after the first click, so later clicks do
-    /// nothing until a new listener is added.
-    /// </summary>
     public void AddProfileButtonListener(UnityAction callback = null)
     {
         btnProfile.onClick.AddListener(() =>
@@ -59,7 +55,6 @@ public class SearchItemView : MonoBehaviour
             if (callback != null)
             {
                 callback();
-                callback = null;
             }
         });
     }
@@ -154,7 +149,12 @@ public class SearchItemView : MonoBehaviour
             yield return null;
         }
 
-        // The response text is not read; the following state is shown once the request has ended.
+        // A failed request or a follow the server did not add leaves the follow button.
+        if (!string.IsNullOrEmpty(followUser.error) || followUser.text.Equals("No existen Registros"))
+        {
+            yield break;
+        }
+
         ShowFolliwing(true);
     }
 

@@ -139,9 +139,14 @@ public class SignUpMenuUIController : UIBaseController
 
         yield return www;
 
-        // The reply must be the new user's numeric ID; any other text makes int.Parse throw and
-        // leaves the loader showing.
-        int id = int.Parse(www.text);
+        // The reply must be the new user's numeric ID; any other text, or none when the request
+        // fails, shows an error instead of the success popup.
+        if (!int.TryParse(www.text, out int id))
+        {
+            signUpMenuUIView.ShowError(true, TextConstants.POPUP_ERROR);
+            appManager.loaderUIController.ShowLoader(false);
+            yield break;
+        }
         PlayerPrefs.SetInt("USERID", id);
         appManager.loaderUIController.ShowLoader(false);
 

@@ -28,14 +28,15 @@ public class VideoPorfileView : MonoBehaviour
     {
         string userVideoPath = path;
 
-        // "Empty" means there is no thumbnail. The image then keeps its previous sprite, because
-        // clearing happens only inside the coroutine.
+        // "Empty" means there is no thumbnail. A reused cell stops its earlier load and drops its
+        // old thumbnail, so it then shows none.
+        imgVideo.sprite = null;
+        if (coroutine != null)
+        {
+            StopCoroutine(coroutine);
+        }
         if (userVideoPath != "Empty")
         {
-            if (coroutine != null)
-            {
-                StopCoroutine(coroutine);
-            }
             coroutine = StartCoroutine(LoadVideoImageCoroutine(userVideoPath, id));
         }
 
@@ -45,14 +46,15 @@ public class VideoPorfileView : MonoBehaviour
 
     public void Setup(UserVideo userVideo)
     {
-        // A reused cell drops its old thumbnail, so an "Empty" one shows none.
+        // A reused cell stops its earlier load and drops its old thumbnail, so an "Empty" one
+        // shows none.
         imgVideo.sprite = null;
+        if (coroutine != null)
+        {
+            StopCoroutine(coroutine);
+        }
         if (userVideo.Thumbnail != "Empty")
         {
-            if (coroutine != null)
-            {
-                StopCoroutine(coroutine);
-            }
             // The UserID passed here decides whether the thumbnail goes into the visitor cache.
             coroutine = StartCoroutine(LoadVideoImageCoroutine(userVideo.Thumbnail, userVideo.UserID));
         }

@@ -67,10 +67,12 @@ public class SplashLoginSignUpTests : AppTest
     {
         Start();
         PressStart();
-        // With the server away an empty reply would count as a login: the empty form never asks.
+        // With the server away an empty reply would count as a login: the empty form never asks,
+        // and a filled one is refused (it went on as user 0).
         string server = Environment.GetEnvironmentVariable("SERVER_URL");
         Environment.SetEnvironmentVariable("SERVER_URL", "http://127.0.0.1:9");
         Assert.Contains(Login + "txtError \"Incorrect username or password\"", Do("click " + Login + "btnLogin"));
+        Assert.Contains(Login + "txtError \"Incorrect username or password\"", LogIn("ana", "ana123"));
         Environment.SetEnvironmentVariable("SERVER_URL", server);
         Assert.False(PlayerPrefs.HasKey("USERID"));
 
@@ -117,6 +119,15 @@ public class SplashLoginSignUpTests : AppTest
         Assert.Contains("The passwords do not match", Error(Fill("zed", "zed@mail.example", "pw1", "pw2")));
         Do("type " + SignUp + "inputDay ");
         Assert.Contains("Please enter your date of birth", Error(Fill("zed", "zed@mail.example", "pw1", "pw1")));
+        Do("type " + SignUp + "inputDay 16");
+
+        // With the server away the account is not made: an error, not a loader left showing.
+        string server = Environment.GetEnvironmentVariable("SERVER_URL");
+        Environment.SetEnvironmentVariable("SERVER_URL", "http://127.0.0.1:9");
+        string screen = Fill("zed", "zed@mail.example", "pw1", "pw1");
+        Environment.SetEnvironmentVariable("SERVER_URL", server);
+        Assert.Contains("\"ERROR\"", Error(screen));
+        Assert.False(Shows("Canvas/LoaderUI"), screen);
 
         Assert.Equal(6, Store.Users.Count);
         Assert.DoesNotContain("Canvas/Popup", Screen);

@@ -1,5 +1,7 @@
 // Other users' profiles (visitor mode), following them and searching users, in the main scene.
 // The feed's first clip, 101, is ana's; leo (36) follows only bob; ana (31) follows bob and eve.
+using System.IO;
+using System.Linq;
 using Xunit;
 
 public class VisitorSearchTests : AppTest
@@ -49,8 +51,17 @@ public class VisitorSearchTests : AppTest
     [Fact]
     public void FollowButtonPostsTheFollowThenShowsTheMark()
     {
-        VisitUploader("leo", "leo123");
-        string screen = Do("click " + P + "btnFollow");
+        // ana's picture is gone from the server: her name and counts still load.
+        SignIn("leo", "leo123");
+        File.Delete(Store.Full(Store.Users.Single(u => u.Id == 31).Picture));
+        Do("click Canvas/VIDEO_UI/visitorImagePanel/btnVisitorProfile");
+        string screen = Do("wait 1");
+        Assert.Contains(P + "txtUsername \"ana\"", screen);
+        Assert.Contains(P + "txtFollowers \"4\"", screen);
+        Assert.Contains(P + "imgUserBackground [image background31.png", screen);
+        Assert.False(Shows("Canvas/LoaderUI"), screen);
+
+        screen = Do("click " + P + "btnFollow");
         Assert.Contains(P + "goFollowing \"FOLLOWING\"", screen);
         Assert.DoesNotContain(P + "btnFollow [", screen);
         Assert.Contains((36, 31), Store.Follows);
@@ -105,6 +116,11 @@ public class VisitorSearchTests : AppTest
         Assert.Contains(P + "txtUsername \"leo\"", screen);
         Assert.Contains(P + "txtFollowers \"1\"", screen);
         Assert.Contains(P + "goFollowing \"FOLLOWING\"", screen);
+
+        // Search again keeps the results, and the same one opens the profile again.
+        Assert.Contains(Item + "#2/txtUserName \"leo\"", Do("click " + P + "btnSearch"));
+        Do("click " + Item + "#2/btnProfile");
+        Assert.Contains(P + "txtUsername \"leo\"", Do("wait 1"));
     }
 
     [Fact]
