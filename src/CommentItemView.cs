@@ -60,7 +60,7 @@ public class CommentItemView : MonoBehaviour
 
         yield return www.SendWebRequest();
 
-        var myTexture = UnityEngine.Networking.DownloadHandlerTexture.GetContent(www);
+        var myTexture = string.IsNullOrEmpty(www.error) ? UnityEngine.Networking.DownloadHandlerTexture.GetContent(www) : null;
 
         if (string.IsNullOrEmpty(www.error))
         {

@@ -191,7 +191,7 @@ public class PhotoMenuUIController : UIBaseController
         yield return new WaitForEndOfFrame();
 
         Texture2D texture = new Texture2D(Screen.width, Screen.height, TextureFormat.RGB24, false);
-        texture.ReadPixels(new Rect(0, 0, Screen.width, Screen.height + 1000), 0, 0);
+        texture.ReadPixels(new Rect(0, 0, Screen.width, Screen.height), 0, 0);
         texture.Apply();
 
         if (File.Exists(filePath))
@@ -251,6 +251,15 @@ public class PhotoMenuUIController : UIBaseController
         if (File.Exists(fileBackgroundPath))
         {
             File.Delete(fileBackgroundPath);
+        }
+
+        // A photo file that is not there fails the upload like a refused one.
+        if (!File.Exists(localFileName))
+        {
+            photoView.ShowNotification(false);
+            appManager.loaderUIController.ShowLoader(false);
+            OnClickBack();
+            yield break;
         }
 
         byte[] filedata = File.ReadAllBytes(localFileName);

@@ -159,7 +159,8 @@ public class RecordMenuUIController : UIBaseController, IAudioProcessor
 
         recordView.Init();
         recordView.uploadVideoView.ResetView();
-        // Permission requests do not block, so the camera may start before the user answers.
+        // Permission requests do not block, so InitializeCoroutine waits for the camera grant
+        // before it starts the camera.
         StartCoroutine(InitializeCoroutine());
     }
 
@@ -294,6 +295,8 @@ public class RecordMenuUIController : UIBaseController, IAudioProcessor
             }
         }
 
+        // The camera starts once the user has granted it.
+        yield return new WaitUntil(() => Permission.HasUserAuthorizedPermission(Permission.Camera));
         _webcamTexture.Play();
 
 

@@ -541,8 +541,8 @@ public class SingleVideoMenuUIController : UIBaseController
         float videoDuration = (float)currentVideoPlaying.length;
         float videoProgress = (float)currentVideoPlaying.time;
         float score = (videoProgress / videoDuration) * 100;
-        // Formatted with the current culture, so the decimal separator may be a comma.
-        string scoreString = score.ToString();
+        // Formatted with a dot as the decimal separator, whatever the device's culture.
+        string scoreString = score.ToString(System.Globalization.CultureInfo.InvariantCulture);
         yield return null;
         WWWForm form = new WWWForm();
         form.AddField("videoIdPost", currentUserVideo.VideoID);

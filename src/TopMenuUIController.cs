@@ -2,6 +2,7 @@ using Common;
 using DG.Tweening;
 using System;
 using System.Collections;
+using System.Globalization;
 using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.Networking;
@@ -92,8 +93,9 @@ public class TopMenuUIController : UIBaseController
         UnityWebRequest topTenData = UnityWebRequest.Get(AppConstants.APP_TOPTEN_URL);
         yield return topTenData.SendWebRequest();
         bool isError = !string.IsNullOrEmpty(topTenData.error);
-        // The server answers with this exact text when there are no entries.
-        if (topTenData.downloadHandler.text == "No existen Registros")
+        // The server answers with this exact text when there are no entries; a failed request
+        // lists none either.
+        if (isError || topTenData.downloadHandler.text == "No existen Registros")
         {
             Debug.Log("No Existen Registros");
         }
@@ -110,11 +112,11 @@ public class TopMenuUIController : UIBaseController
                 string id = UserDataController.Parse(split, "ID:");
                 string picture = UserDataController.Parse(split, "Picture:");
                 string scoreString = UserDataController.Parse(split, "Score:");
-                // A missing score counts as 0. Uses float.Parse with the current culture.
-                float score = String.IsNullOrEmpty(scoreString) ? 0 : float.Parse(scoreString);
+                // A missing score counts as 0. The server writes decimals with a dot.
+                float score = String.IsNullOrEmpty(scoreString) ? 0 : float.Parse(scoreString, CultureInfo.InvariantCulture);
                 string votesString = UserDataController.Parse(split, "Votes:");
-                // Throws FormatException when Votes is not a number.
-                Convert.ToInt32(votesString);
+                // A missing or non-numeric vote count counts as 0.
+                int.TryParse(votesString, out int votes);
                 float currentRecord = 100;
                 float totalScore = score / currentRecord;
 
@@ -124,7 +126,7 @@ public class TopMenuUIController : UIBaseController
                 userVideo.UserProfilePicture = picture;
                 userVideo.Score = score;
                 userVideo.Total = currentRecord;
-                userVideo.Votes = votesString;
+                userVideo.Votes = votes.ToString();
                 GameObject go = appManager.poolManager.GetObject(AppConstants.TOP_PREFAB);
                 go.transform.SetParent(topMenuView.rectContent);
                 go.GetComponent<RectTransform>().anchoredPosition3D = UnityEngine.Vector3.zero;

@@ -139,6 +139,11 @@ public class TopView : MonoBehaviour
         videoData.SetRequestHeader("Range", "bytes=0-100");
 
         yield return videoData.SendWebRequest();
+        // After a failed request the row gets no video and no click listener.
+        if (!string.IsNullOrEmpty(videoData.error))
+        {
+            yield break;
+        }
         string results = videoData.downloadHandler.text;
         string URL = UserDataController.Parse(results, "URL:");
         string UserID = UserDataController.Parse(results, "UserID:");

@@ -198,6 +198,13 @@ public class UploadVideoView : MonoBehaviour
     {		
 		AppManager.Instance.loaderUIController.ShowLoader(true, "Uploading...");		
         int id = AppManager.Instance.userController.currentUser.ID;
+        // A clip that is not there fails the upload like a refused one.
+        if (!System.IO.File.Exists(localFileName))
+        {
+            AppManager.Instance.loaderUIController.ShowLoader(false);
+            ShowNotification(false);
+            yield break;
+        }
         byte[] fileData = System.IO.File.ReadAllBytes(localFileName);
         WWWForm form = new WWWForm();
         form.AddBinaryData("theFile", fileData, localFileName, "video/mp4");

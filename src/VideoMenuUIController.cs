@@ -379,7 +379,10 @@ public class VideoMenuUIController:UIBaseController
             {
                 vp.Prepare();
 
-                while(!vp.isPrepared)
+                // A clip that is not prepared within 10 s is not waited for here, so the load
+                // ends; PlayVideo waits for it again.
+                float prepareStart = Time.time;
+                while(!vp.isPrepared && Time.time - prepareStart < 10f)
                 {
                     yield return null;
                 }
@@ -845,7 +848,7 @@ public class VideoMenuUIController:UIBaseController
         float   videoLength                     = (float) currentVideoPlaying.length;
         float   scoreValue						= (float) currentVideoPlaying.time / videoLength * 100;
 
-        string  score	                        = isPerfect ? "100" : scoreValue.ToString();
+        string  score	                        = isPerfect ? "100" : scoreValue.ToString(System.Globalization.CultureInfo.InvariantCulture);
 
         UserVideo visitor                       = appManager.userController.GetUserEventVideo(currentVideoIndex);
         string  id                              = visitor.VideoID;

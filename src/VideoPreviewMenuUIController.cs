@@ -129,7 +129,7 @@ public class VideoPreviewMenuUIController : UIBaseController
 
 
         playVideo = true;
-        StartCoroutine(LoadVideo());
+        loadVideoRoutine = StartCoroutine(LoadVideo());
 
         videoPreviewUI.ShowCommentPanel(true);
     }

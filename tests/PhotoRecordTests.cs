@@ -49,6 +49,15 @@ public class PhotoRecordTests : AppTest
         Assert.NotEqual(picture, Ana.Picture);
         Assert.Equal(background, Ana.Background);
         Assert.Contains("/31/images/profile/profile.jpg", File.ReadAllText(data + "/UserData/31.json"));
+
+        // A photo file gone before the upload fails it, and the panel is left as after a refusal.
+        OpenPhoto("btnChangeProfile");
+        TakePhoto();
+        File.Delete(data + "/NGallery/ImgProfile.png");
+        Do("wait 1");
+        Do("click Canvas/Popup/btnConfirm");
+        Assert.True(RunUntil(() => Screen.Contains("\"UPLOAD FAILED\"") && !Shows("Canvas/PHOTO_UI")), Screen);
+        Assert.False(Shows("Canvas/LoaderUI"));
     }
 
     // Back, an empty gallery, a cancelled photo, then the newest gallery picture as the background.
@@ -123,6 +132,9 @@ public class PhotoRecordTests : AppTest
         Do("click " + Upload + "btnUpload");
         Assert.True(RunUntil(() => Screen.Contains("\"UPLOAD FAILED\"")), Screen);
         Assert.Equal(116, Store.Videos.Max(v => v.Id));
+        File.Delete(PlayerPrefs.GetString("path_video")); // a clip gone fails the upload too
+        Do("click " + Upload + "btnUpload");
+        Assert.True(RunUntil(() => !Shows("Canvas/LoaderUI")), Screen);
 
         Do("click " + Upload + "btnBackUpload");
         Assert.Equal(1920, PanelOffset);

@@ -1,5 +1,6 @@
 // The top ten in the main scene: its ranked rows, one of its videos in the single video panel
 // (shot with the crosshair or left to its end) and that panel's buttons.
+using System;
 using System.Globalization;
 using System.Linq;
 using System.Text.RegularExpressions;
@@ -128,5 +129,21 @@ public class TopTenTests : AppTest
         Do("click " + Single + "btnProfile");
         Assert.True(RunUntil(() => Shows("Canvas/PROFILE_UI/txtUsername")), Screen);
         Assert.Contains("Canvas/PROFILE_UI/txtUsername \"bob\"", Do("wait 1"));
+    }
+
+    // The network drops once the list is in: the rows whose video then fails to load take no click.
+    [Fact]
+    public void ARowWhoseVideoFailedToLoadTakesNoClick()
+    {
+        SignIn();
+        EngineHost.Find("Canvas/VIDEO_UI/btnTopTen").GetComponent<Button>().onClick.Invoke();
+        Assert.True(RunUntil(() => EngineHost.Find(Row) != null), Screen);
+        string server = Environment.GetEnvironmentVariable("SERVER_URL");
+        Environment.SetEnvironmentVariable("SERVER_URL", "http://127.0.0.1:9");
+        Assert.True(RunUntil(() => !Shows("Canvas/LoaderUI") && Shows(Row + "#10/txtName")), Screen);
+        Environment.SetEnvironmentVariable("SERVER_URL", server);
+        Do("click " + Row + "#3/btnTopTen");
+        Assert.False(Shows(Single + "txtName"), Do("wait 2"));
+        Assert.Contains(Single + "txtName \"eve\"", PlayRow(Row));
     }
 }

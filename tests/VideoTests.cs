@@ -202,4 +202,11 @@ public class VideoTests : AppTest
         Do("wait 5");
         Assert.Matches(V + @"videoPlayerPanel/\S+ \[video [0-9.]+/[0-9.]+s playing\]", Do("click Canvas/TOP_UI/btnBack"));
     }
+
+    [Fact]
+    public void AFirstClipThatCannotBePreparedStillEndsTheLoad()
+    {
+        File.Delete(Store.Full(Store.Videos.Single(v => v.Id == 101).File));
+        Assert.Contains(V + "btnTopTen [button]", SignIn());
+    }
 }
