@@ -110,6 +110,12 @@ public class LoadingInfoPlayer : MonoBehaviour
         WWW profileData = new WWW(ProfileInfoUrl, formProfile);
         
         yield return profileData;
+        // A failed request leaves the kept profile as it is.
+        if (!string.IsNullOrEmpty(profileData.error))
+        {
+            SceneManager.LoadScene("NewUIExample");
+            yield break;
+        }
 
 
         PlayerPrefs.SetString("User_Name", GetDataValue(profileData.text, "UserName:"));

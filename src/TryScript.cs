@@ -54,6 +54,12 @@ public class TryScript : MonoBehaviour
         yield return profileData;
         //Active a debug if we're unsure the info from the login is fine
         Debug.Log("Toda la info: "+  profileData.text);
+        // A failed request leaves the kept profile as it is.
+        if (!string.IsNullOrEmpty (profileData.error))
+        {
+            SceneManager.LoadScene ("NewUIExample");
+            yield break;
+        }
 
         //Here we can extract the name with the id, age and any extra data we want
         PlayerPrefs.SetString("User_Name", GetDataValue(profileData.text,"UserName:"));

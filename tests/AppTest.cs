@@ -40,6 +40,14 @@ public abstract class AppTest : IDisposable
         return printed.ToString();
     }
 
+    // What act gives with the server away (a dead port), as without a network.
+    protected static T Offline<T>(Func<T> act)
+    {
+        string server = Environment.GetEnvironmentVariable("SERVER_URL");
+        Environment.SetEnvironmentVariable("SERVER_URL", "http://127.0.0.1:9");
+        try { return act(); } finally { Environment.SetEnvironmentVariable("SERVER_URL", server); }
+    }
+
     protected static string LogIn(string name, string password)
     {
         Do("type Canvas/LOGIN_UI/inputUserName " + name);

@@ -38,6 +38,9 @@ public class OlderScenesMediaTests : OlderSceneTest
         Assert.DoesNotContain("RawVideo", screen);
         Assert.True(File.Exists(Path.Combine(data, "NGallery", "My img.png")));
         Assert.Equal("32/images/profile/profile32.png", Store.Users.Find(u => u.Id == 32).Picture);
+        screen = Offline(() => Do("call ScriptGallery/ScriptGallery PickImage2")); // an upload that fails leaves no loader either
+        Assert.Contains(Gallery + "upload_text \"Existio un error", screen);
+        Assert.DoesNotContain("RawVideo", screen);
         Do("call ScriptGallery/ScriptGallery PickImage2");
         Assert.Equal(File.ReadAllBytes(Path.Combine(Application.dataPath, "bob.jpg")), File.ReadAllBytes(Store.Full("32/images/profile/profile.jpg")));
 
@@ -67,16 +70,14 @@ public class OlderScenesMediaTests : OlderSceneTest
     public void ClipThatFailsToUploadGivesTheButtonsBack()
     {
         const string s = "UploadServerScript/UploadServerScript";
-        string clip = Path.Combine(data, "clip.mp4"), server = Environment.GetEnvironmentVariable("SERVER_URL");
+        string clip = Path.Combine(data, "clip.mp4");
         int videos = Store.Videos.Count;
         Keep("User_ID", 33, "path_video", clip);
         Start("UploadServerScript");
         Assert.DoesNotContain("Uploading", Do("call " + s + " UploadEvent")); // no clip at the path
         Assert.True(Shows(s + "/buttonsUpload"));
         File.WriteAllBytes(clip, new byte[] { 1, 2, 3 });
-        Environment.SetEnvironmentVariable("SERVER_URL", "http://127.0.0.1:9");
-        string screen = Do("call " + s + " UploadEvent");
-        Environment.SetEnvironmentVariable("SERVER_URL", server);
+        string screen = Offline(() => Do("call " + s + " UploadEvent"));
         Assert.DoesNotContain("Uploading", screen);
         Assert.True(Shows(s + "/buttonsUpload"));
         Assert.Equal(videos, Store.Videos.Count);

@@ -29,14 +29,6 @@ public abstract class OlderSceneTest : AppTest
 
 public class OlderScenesTests : OlderSceneTest
 {
-    // What act does with the server away (a dead port), as without a network.
-    static string Offline(Func<string> act)
-    {
-        string server = Environment.GetEnvironmentVariable("SERVER_URL");
-        Environment.SetEnvironmentVariable("SERVER_URL", "http://127.0.0.1:9");
-        try { return act(); } finally { Environment.SetEnvironmentVariable("SERVER_URL", server); }
-    }
-
     [Fact]
     public void IntroPlaysAndLoadsIntroApp3SecondsAfterItsEnd()
     {
@@ -64,10 +56,10 @@ public class OlderScenesTests : OlderSceneTest
         Assert.False(PlayerPrefs.HasKey("User_Biography"));
         Assert.False(PlayerPrefs.HasKey("Banner_Img"));
 
-        // Without a network the kept user still reaches the main scene, and the domain stays.
+        // Without a network the kept user still reaches the main scene, and the domain and profile stay.
         string domain = Pref("Domain");
         Offline(() => Start(scene));
-        Assert.Equal(("NewUIExample", domain), (Scene, Pref("Domain")));
+        Assert.Equal(("NewUIExample", domain, "eve"), (Scene, Pref("Domain"), Pref("User_Name")));
     }
 
     [Fact]
@@ -105,7 +97,7 @@ public class OlderScenesTests : OlderSceneTest
         Assert.Equal(H + "events/image1.png", Pref("Banner_Img"));
 
         Offline(() => Start("LoadInfoPlayer"));
-        Assert.Equal("NewUIExample", Scene);
+        Assert.Equal(("NewUIExample", "bob", "2"), (Scene, Pref("User_Name"), Pref("User_Posts")));
     }
 
     [Fact]

@@ -69,11 +69,8 @@ public class SplashLoginSignUpTests : AppTest
         PressStart();
         // With the server away an empty reply would count as a login: the empty form never asks,
         // and a filled one is refused (it went on as user 0).
-        string server = Environment.GetEnvironmentVariable("SERVER_URL");
-        Environment.SetEnvironmentVariable("SERVER_URL", "http://127.0.0.1:9");
-        Assert.Contains(Login + "txtError \"Incorrect username or password\"", Do("click " + Login + "btnLogin"));
-        Assert.Contains(Login + "txtError \"Incorrect username or password\"", LogIn("ana", "ana123"));
-        Environment.SetEnvironmentVariable("SERVER_URL", server);
+        Assert.Contains(Login + "txtError \"Incorrect username or password\"", Offline(() => Do("click " + Login + "btnLogin")));
+        Assert.Contains(Login + "txtError \"Incorrect username or password\"", Offline(() => LogIn("ana", "ana123")));
         Assert.False(PlayerPrefs.HasKey("USERID"));
 
         LogIn("ana", "wrong");
@@ -122,10 +119,7 @@ public class SplashLoginSignUpTests : AppTest
         Do("type " + SignUp + "inputDay 16");
 
         // With the server away the account is not made: an error, not a loader left showing.
-        string server = Environment.GetEnvironmentVariable("SERVER_URL");
-        Environment.SetEnvironmentVariable("SERVER_URL", "http://127.0.0.1:9");
-        string screen = Fill("zed", "zed@mail.example", "pw1", "pw1");
-        Environment.SetEnvironmentVariable("SERVER_URL", server);
+        string screen = Offline(() => Fill("zed", "zed@mail.example", "pw1", "pw1"));
         Assert.Contains("\"ERROR\"", Error(screen));
         Assert.False(Shows("Canvas/LoaderUI"), screen);
 

@@ -1,6 +1,5 @@
 // The top ten in the main scene: its ranked rows, one of its videos in the single video panel
 // (shot with the crosshair or left to its end) and that panel's buttons.
-using System;
 using System.Globalization;
 using System.Linq;
 using System.Text.RegularExpressions;
@@ -138,10 +137,7 @@ public class TopTenTests : AppTest
         SignIn();
         EngineHost.Find("Canvas/VIDEO_UI/btnTopTen").GetComponent<Button>().onClick.Invoke();
         Assert.True(RunUntil(() => EngineHost.Find(Row) != null), Screen);
-        string server = Environment.GetEnvironmentVariable("SERVER_URL");
-        Environment.SetEnvironmentVariable("SERVER_URL", "http://127.0.0.1:9");
-        Assert.True(RunUntil(() => !Shows("Canvas/LoaderUI") && Shows(Row + "#10/txtName")), Screen);
-        Environment.SetEnvironmentVariable("SERVER_URL", server);
+        Assert.True(Offline(() => RunUntil(() => !Shows("Canvas/LoaderUI") && Shows(Row + "#10/txtName"))), Screen);
         Do("click " + Row + "#3/btnTopTen");
         Assert.False(Shows(Single + "txtName"), Do("wait 2"));
         Assert.Contains(Single + "txtName \"eve\"", PlayRow(Row));

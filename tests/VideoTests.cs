@@ -47,12 +47,8 @@ public class VideoTests : AppTest
         // With the server away the load still ends on the video panel and keeps the saved profile.
         Start();
         Assert.True(RunUntil(() => Shows("Canvas/SPLASH_UI/btnStart")), Screen);
-        string server = System.Environment.GetEnvironmentVariable("SERVER_URL");
-        System.Environment.SetEnvironmentVariable("SERVER_URL", "http://127.0.0.1:9");
         Do("click Canvas/SPLASH_UI/btnStart");
-        bool loaded = RunUntil(() => Shows("Canvas/VIDEO_UI"), 10);
-        System.Environment.SetEnvironmentVariable("SERVER_URL", server);
-        Assert.True(loaded, Screen);
+        Assert.True(Offline(() => RunUntil(() => Shows("Canvas/VIDEO_UI"), 10)), Screen);
         Assert.Contains("\"UserName\":\"anna\"", File.ReadAllText(UserFile));
     }
 

@@ -284,6 +284,7 @@ namespace ImageCropperNamespace
             else
 
             {
+                RawVideo.SetActive(false);
                 upload_text.text = "Existio un error" + upload.text;
                 Debug.Log("Error during upload: " + upload.error);
             }
