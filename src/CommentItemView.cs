@@ -60,10 +60,10 @@ public class CommentItemView : MonoBehaviour
 
         yield return www.SendWebRequest();
 
-        var myTexture = string.IsNullOrEmpty(www.error) ? UnityEngine.Networking.DownloadHandlerTexture.GetContent(www) : null;
-
         if (string.IsNullOrEmpty(www.error))
         {
+            var myTexture = UnityEngine.Networking.DownloadHandlerTexture.GetContent(www);
+
             var width = myTexture.width;
             var height = myTexture.height;
 
