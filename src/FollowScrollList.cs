@@ -113,6 +113,8 @@ public class FollowScrollList : MonoBehaviour
             }
 
 
+            // A failed request has no list to read.
+            if (!string.IsNullOrEmpty(followersData.error)) yield break;
             string results = followersData.downloadHandler.text;
             followersList = results.Split(';');
 

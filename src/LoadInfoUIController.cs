@@ -187,7 +187,7 @@ public class LoadInfoUIController : UIBaseController
         WWWForm form = new WWWForm();
         form.AddField("userIdPost", currentUser.ID);
 
-        UnityWebRequest wwwProfile = UnityWebRequest.Post(AppConstants.APP_INFO_PROFILE_URL, form);
+        using UnityWebRequest wwwProfile = UnityWebRequest.Post(AppConstants.APP_INFO_PROFILE_URL, form);
         yield return wwwProfile.SendWebRequest();
 
         while (!wwwProfile.isDone)
@@ -254,7 +254,7 @@ public class LoadInfoUIController : UIBaseController
             appManager.videoMenuUIController.ResetVideoIndex();
         }
 
-        UnityWebRequest www = UnityWebRequest.Post(AppConstants.APP_INFO_GETUSER_VIDEO_URL, form);
+        using UnityWebRequest www = UnityWebRequest.Post(AppConstants.APP_INFO_GETUSER_VIDEO_URL, form);
         // Stops the request from sending an Expect: 100-continue header.
         www.useHttpContinue = false;
         www.SetRequestHeader("Range", "bytes=0-100");

@@ -208,13 +208,13 @@ public class ProfileMenuUIController : UIBaseController
     void OnClickFollowers()
     {
         profileView.followView.ShowFollow(true);
-        profileView.followView.Select(FollowView.FollowType.FOLLOWER, isOwnProfile?string.Empty : userVisitor.UserName);
+        profileView.followView.Select(FollowView.FollowType.FOLLOWER, isOwnProfile?string.Empty : userVisitor?.UserName);
     }
 
     void OnClickFollowing()
     {
         profileView.followView.ShowFollow(true);
-        profileView.followView.Select(FollowView.FollowType.FOLLOWING, isOwnProfile ? string.Empty : userVisitor.UserName);
+        profileView.followView.Select(FollowView.FollowType.FOLLOWING, isOwnProfile ? string.Empty : userVisitor?.UserName);
     }
 
     void OnClickVideo()

@@ -107,14 +107,16 @@ public class ProfileVisitorManager : MonoBehaviour
         
         // The pivot is given in pixels, so (200, 200) places it 200 pixels from the image's
         // lower-left corner, not at the centre.
-        profileUsrImage.sprite = Sprite.Create(www.texture, new Rect(0, 0, www.texture.width, www.texture.height), new Vector2(200, 200));
+        Texture2D profileTexture = www.texture;
+        profileUsrImage.sprite = Sprite.Create(profileTexture, new Rect(0, 0, profileTexture.width, profileTexture.height), new Vector2(200, 200));
 
 
         WWW www1 = new WWW(GetDataValue(profileDataString, "BackgroundPic:"));
 
         yield return www1;
 
-        profileBackGround.sprite = Sprite.Create(www1.texture, new Rect(0, 0, www1.texture.width, www1.texture.height), new Vector2(0, 0));
+        Texture2D backgroundTexture = www1.texture;
+        profileBackGround.sprite = Sprite.Create(backgroundTexture, new Rect(0, 0, backgroundTexture.width, backgroundTexture.height), new Vector2(0, 0));
 
         usrVideos.text = GetDataValue(profileDataString, "UserName:") + "'s Recorded Videos";
 

@@ -12,6 +12,8 @@ public class SearchItemView : MonoBehaviour
     public Image imgProfile;
     public AspectRatioFitter asfProfile;
     private string userID;
+    // The picture this item made last; it is destroyed when the next one is set.
+    private Sprite loadedPicture;
 
     /// <summary>
     /// Starts a picture download only when path is not the "vacio" marker; otherwise the image
@@ -100,18 +102,25 @@ public class SearchItemView : MonoBehaviour
     #region Coroutines
     private IEnumerator LoadPictureCoroutine(string url)
     {
-        var profileData = new WWW(url);
+        using var profileData = new WWW(url);
 
         while (!profileData.isDone)
         {
             yield return null;
         }
 
-        var width = profileData.texture.width;
-        var height = profileData.texture.height;
+        Texture2D texture = profileData.texture;
+        var width = texture.width;
+        var height = texture.height;
 
         // The rect covers the whole texture, with the pivot at its bottom-left corner.
-        Sprite newSprite = Sprite.Create(profileData.texture, new Rect(0, 0, width, height), new Vector2(0, 0));
+        Sprite newSprite = Sprite.Create(texture, new Rect(0, 0, width, height), new Vector2(0, 0));
+        if (loadedPicture != null)
+        {
+            Destroy(loadedPicture.texture);
+            Destroy(loadedPicture);
+        }
+        loadedPicture = newSprite;
 
         SetProfile(newSprite, width, height);
     }

@@ -41,8 +41,7 @@ public class SearchMenuUIView : UIBaseView
     private void ResetView()
     {
         txtNotification.gameObject.SetActive(false);
-        // This writes "Search" into the field's text itself, not its placeholder.
-        inputSearch.text = "Search";
+        inputSearch.text = string.Empty;
     }
 
     #endregion

@@ -548,7 +548,7 @@ public class SingleVideoMenuUIController : UIBaseController
         form.AddField("videoIdPost", currentUserVideo.VideoID);
         form.AddField("scorePost", scoreString);
         form.AddField("userIdPost", appManager.userController.currentUser.ID);
-        UnityWebRequest www = UnityWebRequest.Post(AppConstants.APP_INSERT_SCORE_URL, form);
+        using UnityWebRequest www = UnityWebRequest.Post(AppConstants.APP_INSERT_SCORE_URL, form);
         www.useHttpContinue = false;
         yield return www.SendWebRequest();
         if (!www.isDone)

@@ -90,7 +90,7 @@ public class TopMenuUIController : UIBaseController
         // not shown again.
         appManager.poolManager.ResetObjectList(AppConstants.TOP_PREFAB);
         appManager.singleVideoMenuUIController.ClearVideoDictionary();
-        UnityWebRequest topTenData = UnityWebRequest.Get(AppConstants.APP_TOPTEN_URL);
+        using UnityWebRequest topTenData = UnityWebRequest.Get(AppConstants.APP_TOPTEN_URL);
         yield return topTenData.SendWebRequest();
         bool isError = !string.IsNullOrEmpty(topTenData.error);
         // The server answers with this exact text when there are no entries; a failed request

@@ -38,7 +38,7 @@ public class UploadServerScript : MonoBehaviour {
         Debug.Log ("11111111111111111");
         
 
-        WWW localFile = new WWW("file:///" + localFileName);
+        using WWW localFile = new WWW("file:///" + localFileName);
         yield return localFile;
 
         if (localFile.error == null)
@@ -61,7 +61,7 @@ public class UploadServerScript : MonoBehaviour {
 
         Debug.Log ("3333333333333333333333333333333333333333333333333333333333333333");
 
-        UnityWebRequest www = UnityWebRequest.Post (uploadURL, postForm);
+        using UnityWebRequest www = UnityWebRequest.Post (uploadURL, postForm);
         yield return www.SendWebRequest ();
 
         Debug.Log ("5555555555555555555555555555555555555555555555555555555555555555555555555555");

@@ -211,7 +211,7 @@ public class UploadVideoView : MonoBehaviour
         form.AddField("iduserPost", id);
         form.AddField("type", type);
 
-        UnityWebRequest upload = UnityWebRequest.Post(uploadURL, form);
+        using UnityWebRequest upload = UnityWebRequest.Post(uploadURL, form);
 
         upload.useHttpContinue = false;
         upload.SetRequestHeader("Range", "bytes=0-100");

@@ -246,7 +246,7 @@ public class VideoMenuUIController:UIBaseController
 
         if(!Common.Utils.IsFileExisting(condition ? profileFilePath : visitorProfilePath + visitorFileName + AppConstants.IMG_EXTENTION_PNG))
         {
-            UnityWebRequest www = UnityWebRequest.Get(_photoUrl);
+            using UnityWebRequest www = UnityWebRequest.Get(_photoUrl);
             yield return www.SendWebRequest();
 
             if(string.IsNullOrEmpty(www.error))
@@ -866,12 +866,15 @@ public class VideoMenuUIController:UIBaseController
         form.AddField("scorePost", score);
         form.AddField("userIdPost", appManager.userController.currentUser.ID);
 
-        UnityWebRequest www                     = UnityWebRequest.Post(AppConstants.APP_INSERT_SCORE_URL, form);
+        using UnityWebRequest www               = UnityWebRequest.Post(AppConstants.APP_INSERT_SCORE_URL, form);
         // Sends the form without waiting for an HTTP 100-continue reply.
         www.useHttpContinue                     = false;
         yield return www.SendWebRequest();
 
-        string.IsNullOrEmpty(www.error);
+        if (!string.IsNullOrEmpty(www.error))
+        {
+            Debug.LogError(www.error);
+        }
         
         if (!www.isDone)
         {

@@ -24,6 +24,9 @@ public class VideoPorfileView : MonoBehaviour
 
     UserVideo currentUserVideo;
 
+    // The thumbnail this cell made last; it is destroyed when the next one is set.
+    Sprite loadedSprite;
+
     public void Setup(string path, string frame, string votes, string id)
     {
         string userVideoPath = path;
@@ -110,7 +113,7 @@ public class VideoPorfileView : MonoBehaviour
 
         if (!Utils.IsFileExisting(videoPath + fileName + AppConstants.IMG_EXTENTION_PNG))
         {
-            UnityWebRequest videoData = UnityWebRequest.Get(path);
+            using UnityWebRequest videoData = UnityWebRequest.Get(path);
 
             yield return videoData.SendWebRequest();
 
@@ -135,6 +138,12 @@ public class VideoPorfileView : MonoBehaviour
 
     void SetVideoImage(Sprite sprite, float w, float h)
     {
+        if (loadedSprite != null)
+        {
+            Destroy(loadedSprite.texture);
+            Destroy(loadedSprite);
+        }
+        loadedSprite = sprite;
         imgVideo.sprite = sprite;
 
         if (w != 0 && h != 0)

@@ -58,7 +58,7 @@ public class videoprofilebutton : MonoBehaviour
         int a = y - 1;
         int b = x;
         int c = x + 1;
-        WWW www = new WWW(route);
+        using WWW www = new WWW(route);
         while(!www.isDone)
         {
             yield return null;

@@ -96,7 +96,7 @@ public class VisitorSearchTests : AppTest
     {
         SignIn();
         Do("click Canvas/VIDEO_UI/btnProfile");
-        Assert.Contains(S + "inputSearch [input \"Search\"]", Do("click " + P + "btnSearch"));
+        Assert.Contains(S + "inputSearch [input \"\"]", Do("click " + P + "btnSearch"));
         Do("type " + S + "inputSearch e");
         string screen = Do("click " + S + "btnSearch");
         Assert.Contains(Item + "/txtUserName \"eve\"", screen);
@@ -129,6 +129,7 @@ public class VisitorSearchTests : AppTest
         SignIn();
         Do("click Canvas/VIDEO_UI/btnProfile");
         Do("click " + P + "btnSearch");
+        Do("type " + S + "inputSearch zed");
         Assert.Contains(S + "txtNotification \"No user found\"", Do("click " + S + "btnSearch"));
         Do("type " + S + "inputSearch ana");
         string screen = Do("click " + S + "btnSearch");
@@ -139,7 +140,7 @@ public class VisitorSearchTests : AppTest
 
         Assert.Contains(P + "txtUsername \"ana\"", Do("click " + S + "btnBack"));
         screen = Do("click " + P + "btnSearch");
-        Assert.Contains(S + "inputSearch [input \"Search\"]", screen);
+        Assert.Contains(S + "inputSearch [input \"\"]", screen);
         Assert.DoesNotContain(Item, screen);
     }
 }

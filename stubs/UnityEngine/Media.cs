@@ -65,7 +65,7 @@ namespace UnityEngine
     public sealed class Sprite : Object
     {
         Sprite() { }
-        internal Texture2D texture;
+        public Texture2D texture { get; internal set; }
         internal Rect rect;
 
         public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot) =>

@@ -40,7 +40,7 @@ namespace UnityEngine
         }
     }
 
-    public class WWW
+    public class WWW : IDisposable
     {
         readonly string url;
         readonly Http.Reply reply;
@@ -54,6 +54,7 @@ namespace UnityEngine
         public byte[] bytes => reply.data;
         public string text => Encoding.UTF8.GetString(reply.data);
         public Texture2D texture => image ??= Texture2D.Decode(reply.data, Http.FileName(url));
+        public void Dispose() { }
     }
 }
 
