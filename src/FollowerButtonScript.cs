@@ -29,13 +29,13 @@ public class FollowerButtonScript : MonoBehaviour
     }
 
 
-    IEnumerator constructPicture(string route)
+    IEnumerator constructPicture(string usrId)
     {
 
-        WWWForm formBanner = new WWWForm();
-        formBanner.AddField("userIdPost", route);
+        WWWForm formProfile = new WWWForm();
+        formProfile.AddField("userIdPost", usrId);
 
-        WWW profileData = new WWW(ProfileInfoUrl, formBanner);
+        WWW profileData = new WWW(ProfileInfoUrl, formProfile);
 
         yield return profileData;
 

@@ -189,27 +189,27 @@ public class ProfileManager : MonoBehaviour
         yield return www;
         
 
-        string nameFolderr = PlayerPrefs.GetString("User_Name") + "'s profile";
+        string nameFolderBackground = PlayerPrefs.GetString("User_Name") + "'s profile";
 
-        string PathDirr = Path.Combine(Application.persistentDataPath, nameFolderr);
-        Directory.CreateDirectory(PathDirr);
+        string PathDirBackground = Path.Combine(Application.persistentDataPath, nameFolderBackground);
+        Directory.CreateDirectory(PathDirBackground);
 
         
 
 
-        string namePicc = "background.png";
-        string pathPicc = Path.Combine(PathDirr, namePicc);
-        if (!File.Exists(pathPicc) && string.IsNullOrEmpty(www.error))
+        string namePicBackground = "background.png";
+        string pathPicBackground = Path.Combine(PathDirBackground, namePicBackground);
+        if (!File.Exists(pathPicBackground) && string.IsNullOrEmpty(www.error))
         {
             
-            File.WriteAllBytes(pathPicc, www.bytes);
+            File.WriteAllBytes(pathPicBackground, www.bytes);
             Debug.Log("Download Background Image");
         }
 
-        string pathh = nameFolderr + "/background.png";
+        string pathBackground = nameFolderBackground + "/background.png";
         Debug.Log(www.texture.width + "  *  " + www.texture.height);
 
-        using (uwr = UnityWebRequestTexture.GetTexture(GetFileLocation(pathh)))
+        using (uwr = UnityWebRequestTexture.GetTexture(GetFileLocation(pathBackground)))
         {
             // Request and wait for the desired page.
             yield return uwr.SendWebRequest();
@@ -239,29 +239,29 @@ public class ProfileManager : MonoBehaviour
         form.AddField("type", 2);
 
 
-        WWW followersData = new WWW(FollowInfoUrl, form);
+        WWW followingData = new WWW(FollowInfoUrl, form);
 
-        yield return followersData;
+        yield return followingData;
 
-        string followersDataString = followersData.text;
+        string followingDataString = followingData.text;
 
 
         // The reply is split on ';' and only the first record is read for the count.
-        followingList = followersDataString.Split(';');
+        followingList = followingDataString.Split(';');
 
         
         // For example, "NumFollow:12|..." gives "12", shown as "12 Following".
-        string usernames = GetDataValue(followingList[0], "NumFollow:");
+        string followCount = GetDataValue(followingList[0], "NumFollow:");
 
 
         // This server text for an empty result is shown as zero.
-        if (usernames == "n Registros")
+        if (followCount == "n Registros")
         {
             nFollow.text = "0 Following";
         }
         else
         {
-            nFollow.text = usernames + " Following";
+            nFollow.text = followCount + " Following";
         }
 
 
@@ -280,28 +280,28 @@ public class ProfileManager : MonoBehaviour
         form.AddField("type", 1);
 
 
-        WWW profileData = new WWW(FollowInfoUrl, form);
+        WWW followersData = new WWW(FollowInfoUrl, form);
 
-        yield return profileData;
+        yield return followersData;
 
-        string profileDataString = profileData.text;
-
-
-        followersList = profileDataString.Split(';');
+        string followersDataString = followersData.text;
 
 
+        followersList = followersDataString.Split(';');
 
 
-        string usernames = GetDataValue(followersList[0], "NumFollow:");
 
 
-        if (usernames == "n Registros")
+        string followCount = GetDataValue(followersList[0], "NumFollow:");
+
+
+        if (followCount == "n Registros")
         {
             nFollowers.text = "0 Followers";
         }
         else
         {
-            nFollowers.text = usernames + " Followers";
+            nFollowers.text = followCount + " Followers";
         }
 
 

@@ -25,7 +25,7 @@ public class ProfileVisitorManager : MonoBehaviour
 
     private string username;
     private string bio;
-    private string profilepic;
+    private string backgroundPic;
 
     public GameObject banner;
 
@@ -95,7 +95,7 @@ public class ProfileVisitorManager : MonoBehaviour
         Debug.Log("Resultado:"+ profileDataString);
         usrName.text = GetDataValue(profileDataString, "UserName:");
         PlayerPrefs.SetString("User_Name_Visitor", usrName.text);
-        profilepic = GetDataValue(profileDataString, "BackgroundPic:");
+        backgroundPic = GetDataValue(profileDataString, "BackgroundPic:");
 
         profileBio.text = GetDataValue(profileDataString, "Bio:");
 
@@ -111,11 +111,11 @@ public class ProfileVisitorManager : MonoBehaviour
         profileUsrImage.sprite = Sprite.Create(profileTexture, new Rect(0, 0, profileTexture.width, profileTexture.height), new Vector2(200, 200));
 
 
-        WWW www1 = new WWW(GetDataValue(profileDataString, "BackgroundPic:"));
+        WWW wwwBackground = new WWW(GetDataValue(profileDataString, "BackgroundPic:"));
 
-        yield return www1;
+        yield return wwwBackground;
 
-        Texture2D backgroundTexture = www1.texture;
+        Texture2D backgroundTexture = wwwBackground.texture;
         profileBackGround.sprite = Sprite.Create(backgroundTexture, new Rect(0, 0, backgroundTexture.width, backgroundTexture.height), new Vector2(0, 0));
 
         usrVideos.text = GetDataValue(profileDataString, "UserName:") + "'s Recorded Videos";
@@ -133,15 +133,15 @@ public class ProfileVisitorManager : MonoBehaviour
         form.AddField("userIdPost", PlayerPrefs.GetInt("User_ID"));
         form.AddField("userIdVisitorPost", PlayerPrefs.GetString("Profile_Visitor"));
 
-        WWW profileData = new WWW(FollowCheckUrl, form);
+        WWW followData = new WWW(FollowCheckUrl, form);
 
-        yield return profileData;
+        yield return followData;
 
-        string profileDataString = profileData.text;
+        string followResult = followData.text;
 
-        Debug.Log("Resultado Follow:" + profileDataString);
+        Debug.Log("Resultado Follow:" + followResult);
 
-        if (profileDataString.Equals("No existen Registros"))
+        if (followResult.Equals("No existen Registros"))
         {
             followBtn.SetActive(true);
         }

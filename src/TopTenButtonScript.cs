@@ -41,14 +41,11 @@ public class TopTenButtonScript : MonoBehaviour
     /// </summary>
     IEnumerator ChangeImageCo (string route, int pos)
     {
-        int pos1 = pos + 1;
-        string route1;
+        string cachedFileName;
 
-        var directoryURL1 = Path.Combine (Application.persistentDataPath);
+        var directoryURL = Path.Combine (Application.persistentDataPath);//getting directory file url
 
-        if (!File.Exists (Path.Combine (Path.Combine (directoryURL1), ("top" + Path.GetFileName (route))))) {
-            var directoryURL = Path.Combine (Application.persistentDataPath);//getting directory file url
-
+        if (!File.Exists (Path.Combine (Path.Combine (directoryURL), ("top" + Path.GetFileName (route))))) {
             Debug.Log (directoryURL);
             // Check if the Directory exists.
             if (!Directory.Exists (directoryURL)) {
@@ -78,10 +75,10 @@ public class TopTenButtonScript : MonoBehaviour
             File.WriteAllBytes (Path.Combine (directoryURL, fileName), www.bytes);
         }//checking for file existence ends here
 
-        route1 = "top" + Path.GetFileName (route);
+        cachedFileName = "top" + Path.GetFileName (route);
 
         // Always loads from the cached file, never from route directly.
-        using (uwr = UnityWebRequestTexture.GetTexture (GetFileLocation (route1))) {
+        using (uwr = UnityWebRequestTexture.GetTexture (GetFileLocation (cachedFileName))) {
             yield return uwr.SendWebRequest ();
 
             if (uwr.isNetworkError || uwr.isHttpError) {
@@ -100,11 +97,9 @@ public class TopTenButtonScript : MonoBehaviour
     {
         userName.text = usrName;
 
-        int posx = pos;
-
         // The coroutine finishes after Setup returns, so the thumbnail appears later than the
         // text.
-        StartCoroutine (ChangeImageCo (videoPic, posx));
+        StartCoroutine (ChangeImageCo (videoPic, pos));
 
         vidId = videoId;
         numberVotes.text = votes + " votes";

@@ -64,9 +64,9 @@ public class UserButtonScript : MonoBehaviour
         form.AddField("userIdPost", PlayerPrefs.GetInt("User_ID"));
         form.AddField ("userIdVisitorPost", userId);
 
-        WWW profileData = new WWW(FollowCheckUrl, form);
-        yield return profileData;
-        string info = profileData.text;
+        WWW followData = new WWW(FollowCheckUrl, form);
+        yield return followData;
+        string info = followData.text;
         Debug.Log ("Resultado Follow:" + info);
         if (info.Equals ("No existen Registros")) 
         {

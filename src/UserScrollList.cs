@@ -20,7 +20,7 @@ public class UserScrollList : MonoBehaviour
     public Text profileUserName;
     string userId;
     string userPicture;
-    private string UserInfoUrl = "https://app.video-contest.example/admin/usersearch";
+    private string UserSearchUrl = "https://app.video-contest.example/admin/usersearch";
     private string UsrProfileInfoUrl = "https://app.video-contest.example/admin/infouser";
     private string UserAddFollowUrl = "https://app.video-contest.example/admin/addfollow";
     private string UserFollowUrl = "https://app.video-contest.example/admin/getfollow";
@@ -62,19 +62,19 @@ public class UserScrollList : MonoBehaviour
         WWWForm form = new WWWForm();
         // Add some parameters
         form.AddField("searchPost", searchUser ?? ""); 
-        WWWForm form1 = new WWWForm();
+        WWWForm formFollow = new WWWForm();
         // Add some parameters
-        form1.AddField("userIdPost", ""+PlayerPrefs.GetInt("User_ID"));
-        form1.AddField("type","2");
+        formFollow.AddField("userIdPost", ""+PlayerPrefs.GetInt("User_ID"));
+        formFollow.AddField("type","2");
 
-        WWWForm form2 = new WWWForm();
+        WWWForm formProfile = new WWWForm();
         //Get Profile info/User Name
-        form2.AddField("userIdPost", PlayerPrefs.GetInt("User_ID"));
-        WWW profileData2 = new WWW(UsrProfileInfoUrl, form2);
-        yield return profileData2;
-        PlayerPrefs.SetString("User_Name", GetDataValue(profileData2.text,"UserName:"));
+        formProfile.AddField("userIdPost", PlayerPrefs.GetInt("User_ID"));
+        WWW profileData = new WWW(UsrProfileInfoUrl, formProfile);
+        yield return profileData;
+        PlayerPrefs.SetString("User_Name", GetDataValue(profileData.text,"UserName:"));
 
-        WWW followData = new WWW(UserFollowUrl,form1);
+        WWW followData = new WWW(UserFollowUrl,formFollow);
         yield return followData;
         if (followData.text != "No existen Registros") 
         {
@@ -87,7 +87,7 @@ public class UserScrollList : MonoBehaviour
         }
 
 
-        WWW usersData = new WWW(UserInfoUrl,form);
+        WWW usersData = new WWW(UserSearchUrl,form);
         yield return usersData;
 
  
@@ -115,9 +115,9 @@ public class UserScrollList : MonoBehaviour
             for (var i=0; i<numUsers; i++)
             {
                 Debug.Log("checking");
-                Debug.Log (GetDataValue(profileData2.text,"UserName:"));
+                Debug.Log (GetDataValue(profileData.text,"UserName:"));
 
-                if (GetDataValue (UsersList [i], "UserName:") != GetDataValue (profileData2.text, "UserName:")) 
+                if (GetDataValue (UsersList [i], "UserName:") != GetDataValue (profileData.text, "UserName:")) 
                 {
                     Debug.Log ("UserList :  " + UsersList [i]);
 

@@ -38,11 +38,10 @@ public class videoprofilebutton : MonoBehaviour
 
     public void Setup(string id, string videoPicture, string frameNew, string votes, string routeNew, int j, int num, VideoPreviewScrollList currentScrollVideo)
     {
-        int i = j;
         if (videoPicture != "Empty")
         {
             videoThumbnail = videoPicture;
-            StartCoroutine(constructPicture(videoPicture, i, num));
+            StartCoroutine(constructPicture(videoPicture, j, num));
         }
         constructFrame(frameNew);
         route = routeNew;
@@ -52,12 +51,11 @@ public class videoprofilebutton : MonoBehaviour
         scrollList = currentScrollVideo;
     }
 
-    IEnumerator constructPicture(string route, int x, int y) //Gets the picture and put it as sprite
+    IEnumerator constructPicture(string route, int index, int count) //Gets the picture and put it as sprite
     {
 
-        int a = y - 1;
-        int b = x;
-        int c = x + 1;
+        int lastIndex = count - 1;
+        int position = index + 1;
         using WWW www = new WWW(route);
         while(!www.isDone)
         {
@@ -69,35 +67,35 @@ public class videoprofilebutton : MonoBehaviour
         {
             Directory.CreateDirectory(folderPath);
         }
-        string url = "videoimage" + Path.GetFileName(route);
-        string fullPath = Path.Combine(folderPath, url);
+        string fileName = "videoimage" + Path.GetFileName(route);
+        string fullPath = Path.Combine(folderPath, fileName);
         if (!File.Exists(fullPath) && www.error == null)
         {
             File.WriteAllBytes(fullPath, www.bytes);
             Debug.Log("Download video image " + fullPath);
         }
-        string urlRoute = userRoute + "/" + url;
+        string urlRoute = userRoute + "/" + fileName;
         video.GetComponent<Image>().preserveAspect = true;
-        for (int i = 0; i <= b; i++)
+        for (int i = 0; i <= index; i++)
         {
             userImge[i] = GameObject.Find("VideoImage");
             userImgeframe[i] = GameObject.Find("VideoFrame");
-            if (i != b)
+            if (i != index)
             {
                 userImge[i].SetActive(false);
                 userImgeframe[i].SetActive(false);
             }
         }
-        for (int j = 0; j <= b; j++)
+        for (int j = 0; j <= index; j++)
         {
             Debug.Log(j);
-            Debug.Log(a);
-            if (j == a)
+            Debug.Log(lastIndex);
+            if (j == lastIndex)
             {
 
-                for (int i = 0; i <= a; i++)
+                for (int i = 0; i <= lastIndex; i++)
                 {
-                    Debug.Log(c);
+                    Debug.Log(position);
                     userImge[i].AddComponent<AspectRatioFitter>().aspectMode = AspectRatioFitter.AspectMode.EnvelopeParent;
                     userImge[i].GetComponent<AspectRatioFitter>().aspectRatio = 0.001f;
                     userImgeframe[i].AddComponent<Mask>();
@@ -119,7 +117,7 @@ public class videoprofilebutton : MonoBehaviour
             else
             {
                 video.sprite = Sprite.Create(DownloadHandlerTexture.GetContent(uwr), new Rect(0, 0, DownloadHandlerTexture.GetContent(uwr).width, DownloadHandlerTexture.GetContent(uwr).height), new Vector2(0, 0));
-                Debug.Log("Display video image " + c);
+                Debug.Log("Display video image " + position);
             }
         }
     }

@@ -37,7 +37,7 @@ namespace ImageCropperNamespace
         private string newPathBack;
 
         private string pictureUpload_URL = "https://app.talent-portal.example/admin/uploadpicture";
-        private string pictureUpload_URL2 = "https://app.talent-portal.example/admin/uploadpictureback";
+        private string pictureUploadBack_URL = "https://app.talent-portal.example/admin/uploadpictureback";
         private UnityWebRequest uwr;
 
         public static string GetFileLocation(string relativePath) //Gets path
@@ -79,7 +79,6 @@ namespace ImageCropperNamespace
         IEnumerator PlayVideo()
         {
             VideoWait.Prepare();
-            WaitForSeconds waitTime = new WaitForSeconds(1);
 
 
             while (!VideoWait.isPrepared)
@@ -110,7 +109,7 @@ namespace ImageCropperNamespace
                 return;
             }
 
-            float ratio = (float)frontCam.width / (float)frontCam.height;
+            float ratio = (float)frontCam.width / frontCam.height;
             fit.aspectRatio = ratio;
 
             float scaleY = frontCam.videoVerticallyMirrored ? -2.2f : 2.2f;
@@ -158,7 +157,7 @@ namespace ImageCropperNamespace
             }
             else
             {
-                Url = pictureUpload_URL2;
+                Url = pictureUploadBack_URL;
             }
             yield return new WaitForSeconds(1);
             panel.SetActive(true);
@@ -187,7 +186,7 @@ namespace ImageCropperNamespace
                     }
                     else
                     {
-                        Url = pictureUpload_URL2;
+                        Url = pictureUploadBack_URL;
                     }
 
                     StartCoroutine(UploadFileCo(path, Url));
@@ -223,14 +222,14 @@ namespace ImageCropperNamespace
 
             string fullPath = Path.Combine(folderPath, file);
 
-            String file2 = "background.png";
+            String fileBackground = "background.png";
 
-            string otherPath = Path.Combine(folderPath, file2);
+            string fullPathBackground = Path.Combine(folderPath, fileBackground);
 
 
             Directory.CreateDirectory(folderPath);
             File.Delete(fullPath);
-            File.Delete(otherPath);
+            File.Delete(fullPathBackground);
 
             RawVideo.SetActive(true);
 
@@ -327,9 +326,9 @@ namespace ImageCropperNamespace
 
         IEnumerator ChargePictureBackGround()
         {
-            WWW www2 = new WWW(PlayerPrefs.GetString("User_Background_Picture"));
+            WWW www = new WWW(PlayerPrefs.GetString("User_Background_Picture"));
 
-            yield return www2;
+            yield return www;
             String userRoute = PlayerPrefs.GetString("User_Name") + "'s profile";
 
             string folderPath = Path.Combine(Application.persistentDataPath, userRoute);
@@ -338,11 +337,11 @@ namespace ImageCropperNamespace
             string fullPath = Path.Combine(folderPath, file);
 
             File.Delete(fullPath);
-            File.WriteAllBytes(fullPath, www2.bytes);
+            File.WriteAllBytes(fullPath, www.bytes);
             Debug.Log("Download edit Background Image");
-            string url2 = userRoute + "\\" + "background.png";
-            Debug.Log(www2.texture.width + "  *  " + www2.texture.height);
-            using (uwr = UnityWebRequestTexture.GetTexture(GetFileLocation(url2)))
+            string url = userRoute + "\\" + "background.png";
+            Debug.Log(www.texture.width + "  *  " + www.texture.height);
+            using (uwr = UnityWebRequestTexture.GetTexture(GetFileLocation(url)))
             {
                 yield return uwr.SendWebRequest();
 
