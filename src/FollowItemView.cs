@@ -43,18 +43,18 @@ public class FollowItemView : MonoBehaviour
         yield return profileData.SendWebRequest();
 
 
-     string realmProfilePath = UserDataController.Parse(profileData.downloadHandler.text, "ProfilePic:");
+     string photoUrl = UserDataController.Parse(profileData.downloadHandler.text, "ProfilePic:");
 
-        string realmPath = "Visitor/" + id + "/";
-        string visitorProfilePath = AppConstants.USER_DATA_PATH + realmPath;
-        string visitorFileName = System.IO.Path.GetFileNameWithoutExtension(realmProfilePath);
+        string visitorPath = "Visitor/" + id + "/";
+        string visitorProfilePath = AppConstants.USER_DATA_PATH + visitorPath;
+        string visitorFileName = System.IO.Path.GetFileNameWithoutExtension(photoUrl);
 
 
 
         if (!Common.Utils.IsFileExisting(visitorProfilePath + visitorFileName + AppConstants.IMG_EXTENTION_PNG))
         {
 
-        UnityWebRequest www = UnityWebRequest.Get(realmProfilePath);
+        UnityWebRequest www = UnityWebRequest.Get(photoUrl);
 
        
             yield return www.SendWebRequest();

@@ -123,11 +123,11 @@ public class FollowView : MonoBehaviour
         // pending.
         MonoSingleton<PoolManager>.Instance.ResetObjectList(AppConstants.FOLLOW_ITEM_PREFAB);
 
-        WWWForm form1 = new WWWForm();
-        form1.AddField("userIdPost", MonoSingleton<AppManager>.Instance.userController.followID);
-        form1.AddField("type", type == FollowType.FOLLOWER ? "1" : "2");
+        WWWForm form = new WWWForm();
+        form.AddField("userIdPost", MonoSingleton<AppManager>.Instance.userController.followID);
+        form.AddField("type", type == FollowType.FOLLOWER ? "1" : "2");
 
-        UnityWebRequest followersData = UnityWebRequest.Post(AppConstants.APP_INFO_GETUSER_FOLLOW_URL, form1);
+        UnityWebRequest followersData = UnityWebRequest.Post(AppConstants.APP_INFO_GETUSER_FOLLOW_URL, form);
 
         yield return followersData.SendWebRequest();
 
@@ -158,15 +158,14 @@ public class FollowView : MonoBehaviour
                 // The id field differs by list type: UserId for followers, UserFollow for
                 // following.
                 string followId = type == FollowType.FOLLOWER ? UserDataController.Parse(followersList[i], "UserId:") : UserDataController.Parse(followersList[i], "UserFollow:");
-                string picture = UserDataController.Parse(followersList[i], "Picture:");
                 string followName = UserDataController.Parse(followersList[i], "UserName:");
 
-                GameObject followItemPool = MonoSingleton<PoolManager>.Instance.GetObject(AppConstants.FOLLOW_ITEM_PREFAB);
-                followItemPool.transform.SetParent(rectContent);
-                followItemPool.GetComponent<RectTransform>().anchoredPosition3D = Vector3.zero;
-                followItemPool.transform.localScale = Vector3.one;
+                GameObject followItemGO = MonoSingleton<PoolManager>.Instance.GetObject(AppConstants.FOLLOW_ITEM_PREFAB);
+                followItemGO.transform.SetParent(rectContent);
+                followItemGO.GetComponent<RectTransform>().anchoredPosition3D = Vector3.zero;
+                followItemGO.transform.localScale = Vector3.one;
 
-                FollowItemView followItemView = followItemPool.GetComponent<FollowItemView>();
+                FollowItemView followItemView = followItemGO.GetComponent<FollowItemView>();
                 followItemView.RemoveAllListener();
                 followItemView.Setup(followId, followName, followId);
                 followItemView.AddListener(() =>

@@ -85,8 +85,7 @@ public class PhotoMenuUIController : UIBaseController
 
     private void OnClickBack()
     {
-        UIAppState uIAppState = appManager.previousState;
-        ShowNextState(uIAppState);
+        ShowNextState(appManager.previousState);
     }
 
     private void OnClickTakePhoto()
@@ -240,9 +239,6 @@ public class PhotoMenuUIController : UIBaseController
         string backgroundPhotoName = currentUser.UserName + "Background";
         string fileBackgroundPath = path + backgroundPhotoName + AppConstants.IMG_EXTENTION_PNG;
 
-        string resourceURLUser = "";
-        string fullResourceURL = "";
-
         if (File.Exists(fileProfilePath))
         {
             File.Delete(fileProfilePath);
@@ -277,15 +273,13 @@ public class PhotoMenuUIController : UIBaseController
         {
             if (appManager.profileImageType == ProfileImageType.PROFILE)
             {
-                resourceURLUser = AppConstants.APP_SERVER_RESOURCES_URL + currentUser.ID.ToString() + "/images/profile/profile.jpg";
-                currentUser.UserProfilePicture = resourceURLUser;
+                currentUser.UserProfilePicture = AppConstants.APP_SERVER_RESOURCES_URL + currentUser.ID.ToString() + "/images/profile/profile.jpg";
 
                 yield return new WaitForSeconds(1f);
             }
             else
             {
-                fullResourceURL = AppConstants.APP_SERVER_RESOURCES_URL + currentUser.ID.ToString() + "/images/background/background.jpg";
-                currentUser.UserBackgroungPicture = fullResourceURL;
+                currentUser.UserBackgroungPicture = AppConstants.APP_SERVER_RESOURCES_URL + currentUser.ID.ToString() + "/images/background/background.jpg";
 
                 yield return new WaitForSeconds(1f);
             }

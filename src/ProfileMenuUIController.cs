@@ -324,10 +324,10 @@ public class ProfileMenuUIController : UIBaseController
 
             if (!Common.Utils.IsFileExisting(userBackgroundPath + bgFileName + AppConstants.IMG_EXTENTION_PNG))
             {
-                WWW wwwProfileWebRequest = new WWW(currentUser.UserBackgroungPicture);
-                yield return wwwProfileWebRequest;
+                WWW wwwBackgroundWebRequest = new WWW(currentUser.UserBackgroungPicture);
+                yield return wwwBackgroundWebRequest;
 
-                Common.Utils.WriteTexture(userBackgroundPath, bgFileName, wwwProfileWebRequest.bytes);
+                Common.Utils.WriteTexture(userBackgroundPath, bgFileName, wwwBackgroundWebRequest.bytes);
             }
 
             yield return new WaitForEndOfFrame();
@@ -413,15 +413,15 @@ public class ProfileMenuUIController : UIBaseController
         WWWForm form = new WWWForm();
         form.AddField("userIdPost", appManager.userController.followID);
         form.AddField("type", 2);
-        WWW followersData = new WWW(AppConstants.APP_INFO_GETUSER_FOLLOW_URL, form);
-        yield return followersData;
+        WWW followingData = new WWW(AppConstants.APP_INFO_GETUSER_FOLLOW_URL, form);
+        yield return followingData;
 
-        if (!string.IsNullOrEmpty(followersData.error))
+        if (!string.IsNullOrEmpty(followingData.error))
         {
             yield break;
         }
 
-        string following = UserDataController.Parse(followersData.text.Split(';')[0], "NumFollow:");
+        string following = UserDataController.Parse(followingData.text.Split(';')[0], "NumFollow:");
 
         bool hasData = following != "n Registros";
         profileView.SetFollowing(hasData ? int.Parse(following) : 0);
@@ -432,15 +432,15 @@ public class ProfileMenuUIController : UIBaseController
         WWWForm form = new WWWForm();
         form.AddField("userIdPost", appManager.userController.followID);
         form.AddField("type", 1);
-        WWW profileData = new WWW(AppConstants.APP_INFO_GETUSER_FOLLOW_URL, form);
-        yield return profileData;
+        WWW followersData = new WWW(AppConstants.APP_INFO_GETUSER_FOLLOW_URL, form);
+        yield return followersData;
 
-        if (!string.IsNullOrEmpty(profileData.error))
+        if (!string.IsNullOrEmpty(followersData.error))
         {
             yield break;
         }
 
-        string followers = UserDataController.Parse(profileData.text.Split(';')[0], "NumFollow:");
+        string followers = UserDataController.Parse(followersData.text.Split(';')[0], "NumFollow:");
 
         bool hasData = followers != "n Registros";
         profileView.SetFollowers(hasData ? int.Parse(followers) : 0);
@@ -573,12 +573,12 @@ public class ProfileMenuUIController : UIBaseController
         #endregion
         yield return  profileData.SendWebRequest();
 
-        string loadVideoResponse = profileData.downloadHandler.text;
+        string profileResponse = profileData.downloadHandler.text;
 
-        string userName = UserDataController.Parse(loadVideoResponse, "UserName:");
-        string bgPic = UserDataController.Parse(loadVideoResponse, "BackgroundPic:");
-        string bio = UserDataController.Parse(loadVideoResponse, "Bio:");
-        string profilepic = UserDataController.Parse(loadVideoResponse, "ProfilePic:");
+        string userName = UserDataController.Parse(profileResponse, "UserName:");
+        string bgPic = UserDataController.Parse(profileResponse, "BackgroundPic:");
+        string bio = UserDataController.Parse(profileResponse, "Bio:");
+        string profilepic = UserDataController.Parse(profileResponse, "ProfilePic:");
 
 
 

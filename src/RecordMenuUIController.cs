@@ -77,7 +77,7 @@ public class RecordMenuUIController : UIBaseController, IAudioProcessor
             recordView.rawImgPreview.rectTransform.localEulerAngles = rotationVector;
             // Scaling by height/width keeps the rotated preview inside its frame, e.g. 1280x720
             // gives 0.5625.
-            float videoRatio = (float)webcamTexture.height / (float)webcamTexture.width;
+            float videoRatio = (float)webcamTexture.height / webcamTexture.width;
             float Yscale = webcamTexture.videoVerticallyMirrored ? -videoSize : videoSize;
             recordView.rawImgPreview.rectTransform.localScale = new Vector3(videoSize, Yscale, videoSize) * videoRatio;
             recordView.rawImgPreview.uvRect = defaultRect;
@@ -192,8 +192,7 @@ public class RecordMenuUIController : UIBaseController, IAudioProcessor
         {
             return;
         }
-        UIAppState previousState = appManager.previousState;
-		ShowNextState(previousState);
+		ShowNextState(appManager.previousState);
         pressedRecord = false;
         startRecording = false;
     }
@@ -308,8 +307,8 @@ public class RecordMenuUIController : UIBaseController, IAudioProcessor
 
         // The aspect fitter uses width/height while the scale uses the inverse, since the image is
         // rotated in its frame.
-        recordView.arfPreview.aspectRatio = (float)webcamTexture.width / (float)webcamTexture.height;
-        float videoRatio = (float)webcamTexture.height / (float)webcamTexture.width;
+        recordView.arfPreview.aspectRatio = (float)webcamTexture.width / webcamTexture.height;
+        float videoRatio = (float)webcamTexture.height / webcamTexture.width;
         float scaleY = webcamTexture.videoVerticallyMirrored ? -videoSize : videoSize;
         recordView.rawImgPreview.rectTransform.localScale = new Vector3(videoSize, scaleY, videoSize) * videoRatio;
         rotationVector.z = -webcamTexture.videoRotationAngle;

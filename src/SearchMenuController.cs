@@ -69,9 +69,7 @@ public class SearchMenuController : UIBaseController
 
     private void OnClickBack()
     {
-        UIAppState previousState = appManager.previousState;
-
-        ShowNextState(previousState);
+        ShowNextState(appManager.previousState);
 
         // Returns the result items to the pool so a later visit starts with an empty list.
         appManager.poolManager.ResetObjectList(AppConstants.SEARCH_ITEM_PREFAB);
@@ -124,8 +122,7 @@ public class SearchMenuController : UIBaseController
         // ';'-separated list whose first entry holds NumFollow:.
         if (followData.text != "No existen Registros")
         {
-            string s = followData.text;
-            followList = s.Split(';');
+            followList = followData.text.Split(';');
             // Throws a FormatException if NumFollow: is missing or not numeric.
             followCount = System.Convert.ToInt32(UserDataController.Parse(followList[0], "NumFollow:"));
         }
@@ -140,8 +137,7 @@ public class SearchMenuController : UIBaseController
         else
         {
             searchView.txtNotification.gameObject.SetActive(false);
-            string s = userSearchData.text;
-            userList = s.Split(';');
+            userList = userSearchData.text.Split(';');
             // The count comes from the first entry; a count above the number of entries throws
             // IndexOutOfRange.
             int numUsers = System.Convert.ToInt32(UserDataController.Parse(userList[0], "NumUsers:"));

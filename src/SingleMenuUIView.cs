@@ -57,8 +57,6 @@ public class SingleMenuUIView : UIBaseView
         // The score index selects the effect, and the value goes back to 0 when the effect ends.
         vfxAnimator.SetInteger("random", index);
 
-        var time = vfxAnimator.GetCurrentAnimatorStateInfo(0).length;
-
         if (animStateMachine != null)
         {
             animStateMachine = null;

@@ -111,12 +111,11 @@ public class SingleVideoMenuUIController : UIBaseController
 
         if (currentVideoPlaying.isPlaying)
         {
-            // Despite its name this is the full clip length; each of the five stars covers one
-            // fifth of it.
-            float remains = (float)currentVideoPlaying.length;
+            // Each of the five stars covers one fifth of the clip's length.
+            float videoLength = (float)currentVideoPlaying.length;
             float currentTime = (float)currentVideoPlaying.time;
-            float rateTime = currentTime / remains;
-            float fillTime = remains / 5;
+            float ratio = currentTime / videoLength;
+            float fillTime = videoLength / 5;
             this.rateTime = currentTime;
             // Once playback passes the end of the current star's slot, that star is filled and the
             // next one starts. Example: for a 20 s clip, fillTime is 4 s, so at 8.1 s with
@@ -144,9 +143,8 @@ public class SingleVideoMenuUIController : UIBaseController
             // Rating as whole stars plus the partial star, from 0 to 5, handed to the shot VFX.
             // Example: starIndex 2 with half fill gives 2.5.
             starValue = fillAmount + starIndex;
-            // The timer gets the local fraction of the clip played, not the seconds held in the
-            // field.
-            singleView.SetTimer(rateTime);
+            // The timer gets the fraction of the clip played, not the seconds held in rateTime.
+            singleView.SetTimer(ratio);
         }
     }
 
@@ -562,23 +560,20 @@ public class SingleVideoMenuUIController : UIBaseController
     private void SetRateStarFill(float videoTime, float videoLength, out int activeIndex)
     {
         activeIndex = -1;
-        float percentage = videoTime / videoLength;
         float fillTime = videoLength / 5;
-        float progressTime = videoTime;
         for (int i = 0; i < singleView.imgRateStars.Length; i++)
         {
-            int active = i;
             // Stars fully passed fill to 1; the first partial star ends the loop, so later stars
             // stay empty.
-            if (progressTime > (i + 1) * fillTime)
+            if (videoTime > (i + 1) * fillTime)
             {
-                singleView.SetRateStarFill(active, 1);
+                singleView.SetRateStarFill(i, 1);
                 fillAmount = 0;
                 activeIndex = i;
             }
             else
             {
-                float pointer = (progressTime - (i * fillTime)) / fillTime;
+                float pointer = (videoTime - (i * fillTime)) / fillTime;
                 if (pointer <= 1)
                 {
                     if (pointer >= 0.1f && pointer <= 0.5f)

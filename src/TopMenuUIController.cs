@@ -118,7 +118,6 @@ public class TopMenuUIController : UIBaseController
                 // A missing or non-numeric vote count counts as 0.
                 int.TryParse(votesString, out int votes);
                 float currentRecord = 100;
-                float totalScore = score / currentRecord;
 
                 UserVideo userVideo = new UserVideo();    
                 userVideo.UserName = userName;

@@ -58,7 +58,7 @@ public class TopView : MonoBehaviour
         // row does nothing when clicked until then.
         videoCoroutine = StartCoroutine(LoadVideo(userVideo.VideoID, callback));
 
-        this.SetStarFill((float)(userVideo.Score / userVideo.Total));
+        this.SetStarFill(userVideo.Score / userVideo.Total);
         this.SetName(userVideo.UserName);
         this.SetVotes(int.Parse(userVideo.Votes));
         this.SetColor(idx);
@@ -173,8 +173,8 @@ public class TopView : MonoBehaviour
         // Pictures are cached under USER_DATA_PATH plus "TopTen/", named by the URL's file name
         // without extension. For example, ".../abc.jpg" is stored as "abc" plus IMG_EXTENTION_PNG.
         // A cached file skips the download.
-        string userVideoPath = "TopTen/";
-        string ProfilePath = AppConstants.USER_DATA_PATH + userVideoPath;
+        string topTenPath = "TopTen/";
+        string ProfilePath = AppConstants.USER_DATA_PATH + topTenPath;
         string fileName = System.IO.Path.GetFileNameWithoutExtension(path);
 
         if (!Utils.IsFileExisting(ProfilePath + fileName + AppConstants.IMG_EXTENTION_PNG))

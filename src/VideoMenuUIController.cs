@@ -230,9 +230,9 @@ public class VideoMenuUIController:UIBaseController
     private IEnumerator LoadVisitorProfilePictureCoroutine(UserVideo userVideo)
     {
         User    _user       = appManager.userController.currentUser;
-        bool    condition   = _user.ID.ToString() == userVideo.UserID;
-        string  _name       = condition ? _user.UserName : userVideo.UserName;
-        string  _photoUrl   = condition ? _user.UserProfilePicture : userVideo.UserProfilePicture;
+        bool    isUser      = _user.ID.ToString() == userVideo.UserID;
+        string  _name       = isUser ? _user.UserName : userVideo.UserName;
+        string  _photoUrl   = isUser ? _user.UserProfilePicture : userVideo.UserProfilePicture;
 
         string  userPorfilePath     = AppConstants.USER_DATA_PATH + _user.ID.ToString() + "/";
         string  profileFileName     = _name + "Profile";
@@ -241,10 +241,10 @@ public class VideoMenuUIController:UIBaseController
         // Visitor pictures are stored under the signed-in user's folder, in a subfolder per
         // uploader ID. The file is named after the picture URL's file name.
         string  visitorPath         = "Visitor/" + userVideo.UserID.ToString() + "/";
-        string  visitorProfilePath  = condition ? userPorfilePath : AppConstants.USER_DATA_PATH + visitorPath;
-        string  visitorFileName     = condition ? profileFileName : System.IO.Path.GetFileNameWithoutExtension(_photoUrl);
+        string  visitorProfilePath  = isUser ? userPorfilePath : AppConstants.USER_DATA_PATH + visitorPath;
+        string  visitorFileName     = isUser ? profileFileName : System.IO.Path.GetFileNameWithoutExtension(_photoUrl);
 
-        if(!Common.Utils.IsFileExisting(condition ? profileFilePath : visitorProfilePath + visitorFileName + AppConstants.IMG_EXTENTION_PNG))
+        if(!Common.Utils.IsFileExisting(isUser ? profileFilePath : visitorProfilePath + visitorFileName + AppConstants.IMG_EXTENTION_PNG))
         {
             using UnityWebRequest www = UnityWebRequest.Get(_photoUrl);
             yield return www.SendWebRequest();
@@ -504,7 +504,7 @@ public class VideoMenuUIController:UIBaseController
             _height						        = texture.height > screenHeight ? texture.height : screenHeight;
 
             bool    isLandscape                 = (texture.width > texture.height);
-            bool    isRectSize                  = (texture.width == texture.height);
+            bool    isSquare                    = (texture.width == texture.height);
 
             float   ratio 						= _width/_height;
 
@@ -514,7 +514,7 @@ public class VideoMenuUIController:UIBaseController
             }
             else
             {
-                if(isRectSize)
+                if(isSquare)
                 {
                     ratio                       = _width/_height;
                 }
@@ -523,7 +523,7 @@ public class VideoMenuUIController:UIBaseController
             currentVideoPlaying.aspectRatio     = VideoAspectRatio.NoScaling;
             // Landscape and square clips fit inside the panel, while portrait clips fill it and
             // are cropped.
-            videoMenuView.videoAspectRatioFitter.aspectMode = isLandscape || isRectSize ? AspectRatioFitter.AspectMode.FitInParent : AspectRatioFitter.AspectMode.EnvelopeParent;
+            videoMenuView.videoAspectRatioFitter.aspectMode = isLandscape || isSquare ? AspectRatioFitter.AspectMode.FitInParent : AspectRatioFitter.AspectMode.EnvelopeParent;
             videoMenuView.videoAspectRatioFitter.aspectRatio = ratio;
         }
     }
@@ -612,25 +612,22 @@ public class VideoMenuUIController:UIBaseController
         activeIndex                             = -1;
 
         float starRatio 		                = videoLength / 5;
-        float starRateTime                      = videoTime;
 
         for (int i = 0; i < videoMenuView.imgRateStars.Length; i++) 
         {
-            int index                           = i;
-
             // A fully passed star is filled and the loop continues to the next star. The first
             // star that is not fully passed is filled partly, and the loop stops there.
-            if(starRateTime > (index + 1) * starRatio)
+            if(videoTime > (i + 1) * starRatio)
             {
                 //complete star
-                videoMenuView.SetRateStarFill(index, 1);
+                videoMenuView.SetRateStarFill(i, 1);
                 fillAmount                      = 0;
-                activeIndex                     = index;
+                activeIndex                     = i;
                 continue;
             }
 
             //partial star
-            float starTime 		                = (starRateTime - index * starRatio) / starRatio;
+            float starTime 		                = (videoTime - i * starRatio) / starRatio;
 
             if(starTime <= 1)
             {  
@@ -643,11 +640,11 @@ public class VideoMenuUIController:UIBaseController
                     fillAmount                  = 1f;
                 }
 
-                videoMenuView.SetRateStarFill(index, fillAmount);
+                videoMenuView.SetRateStarFill(i, fillAmount);
 
                 if(starTime >= 0.1f)
                 {
-                    activeIndex                 = index;
+                    activeIndex                 = i;
                 }
 
                 break;

@@ -97,7 +97,6 @@ public class VideoMenuUIView : UIBaseView
         // The "random" parameter picks the effect from the score and is set back to 0 when the end
         // listener fires.
         vfxAnimator.SetInteger("random", index);
-        float animationLength = this.vfxAnimator.GetCurrentAnimatorStateInfo(0).length;
 
         if(this.animStateMachine != null)
         {

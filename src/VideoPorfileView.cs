@@ -29,8 +29,6 @@ public class VideoPorfileView : MonoBehaviour
 
     public void Setup(string path, string frame, string votes, string id)
     {
-        string userVideoPath = path;
-
         // "Empty" means there is no thumbnail. A reused cell stops its earlier load and drops its
         // old thumbnail, so it then shows none.
         imgVideo.sprite = null;
@@ -38,9 +36,9 @@ public class VideoPorfileView : MonoBehaviour
         {
             StopCoroutine(coroutine);
         }
-        if (userVideoPath != "Empty")
+        if (path != "Empty")
         {
-            coroutine = StartCoroutine(LoadVideoImageCoroutine(userVideoPath, id));
+            coroutine = StartCoroutine(LoadVideoImageCoroutine(path, id));
         }
 
         this.SetFrame(frame);

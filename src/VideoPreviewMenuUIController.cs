@@ -98,9 +98,9 @@ public class VideoPreviewMenuUIController : UIBaseController
 
 		
 		int currentID = appManager.userController.currentUser.ID;
-		int videoID = int.Parse(currentUserVideo.UserID);
+		int videoUserID = int.Parse(currentUserVideo.UserID);
 
-		if ( currentID == videoID)
+		if ( currentID == videoUserID)
 			appManager.SetProfileType(ProfileType.OWN);
 
         if (currentUserVideo != null)
@@ -146,9 +146,9 @@ public class VideoPreviewMenuUIController : UIBaseController
         }
 
 		int currentID = appManager.userController.currentUser.ID;
-		int videoID = int.Parse(currentUserVideo.UserID);
+		int videoUserID = int.Parse(currentUserVideo.UserID);
 
-		if ( currentID == videoID)
+		if ( currentID == videoUserID)
 			appManager.SetProfileType(ProfileType.OWN);
 
         if (currentUserVideo != null)
@@ -246,8 +246,7 @@ public class VideoPreviewMenuUIController : UIBaseController
     }
     private void OnClickBack()
     {
-        UIAppState prevState = appManager.previousState;
-        ShowNextState(prevState);
+        ShowNextState(appManager.previousState);
     }
 
     private void OnClickClose()
@@ -378,8 +377,8 @@ public class VideoPreviewMenuUIController : UIBaseController
 
             if (currentVideoPlaying.source == VideoSource.VideoClip)
             {
-                videoWidth = (float)currentVideoPlaying.clip.width;
-                videoHeight = (float)currentVideoPlaying.clip.height;
+                videoWidth = currentVideoPlaying.clip.width;
+                videoHeight = currentVideoPlaying.clip.height;
 
                 float ratio = videoWidth / videoHeight;
 
@@ -435,8 +434,8 @@ public class VideoPreviewMenuUIController : UIBaseController
 
         if (videoPreviewUI.videoPlayer.source == VideoSource.VideoClip)
         {
-            videoWidth = (float)videoPreviewUI.videoPlayer.clip.width;
-            videoHeight = (float)videoPreviewUI.videoPlayer.clip.height;
+            videoWidth = videoPreviewUI.videoPlayer.clip.width;
+            videoHeight = videoPreviewUI.videoPlayer.clip.height;
 
             float ratio = videoWidth / videoHeight;
 
