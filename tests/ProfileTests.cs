@@ -1,4 +1,4 @@
-// The own profile (issue 10): pictures, counts, banner and grid; editing it; the follower and
+// The own profile: pictures, counts, banner and grid; editing it; the follower and
 // following lists; the change-picture buttons; logout; and the panel's buttons.
 using System.IO;
 using System.Linq;

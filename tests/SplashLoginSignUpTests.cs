@@ -1,4 +1,4 @@
-// Issue 7: the splash, log in and sign up in the main scene, played from the start.
+// The splash, log in and sign up in the main scene, played from the start.
 using System;
 using System.Linq;
 using UnityEngine;

@@ -1,4 +1,4 @@
-// Issue 8 in the main scene: loading, watching and rating the contest videos, reset votes and the
+// Loading, watching and rating the contest videos in the main scene, reset votes and the
 // video panel's buttons, played as ana (31) against the server replacement.
 using System.Globalization;
 using System.IO;
