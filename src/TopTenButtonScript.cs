@@ -41,11 +41,11 @@ public class TopTenButtonScript : MonoBehaviour
     /// </summary>
     IEnumerator ChangeImageCo (string route, int pos)
     {
-        string cachedFileName;
+        string cachedFileName = "top" + Path.GetFileName (route);
 
         var directoryURL = Path.Combine (Application.persistentDataPath);//getting directory file url
 
-        if (!File.Exists (Path.Combine (Path.Combine (directoryURL), ("top" + Path.GetFileName (route))))) {
+        if (!File.Exists (Path.Combine (Path.Combine (directoryURL), cachedFileName))) {
             Debug.Log (directoryURL);
             // Check if the Directory exists.
             if (!Directory.Exists (directoryURL)) {
@@ -70,12 +70,9 @@ public class TopTenButtonScript : MonoBehaviour
             Debug.Log ("Success x = " + p);
 
             // a (png) file is saved.
-            string fileName = "top" + Path.GetFileName (route);
             // The file must be written before the request below reads it back.
-            File.WriteAllBytes (Path.Combine (directoryURL, fileName), www.bytes);
+            File.WriteAllBytes (Path.Combine (directoryURL, cachedFileName), www.bytes);
         }//checking for file existence ends here
-
-        cachedFileName = "top" + Path.GetFileName (route);
 
         // Always loads from the cached file, never from route directly.
         using (uwr = UnityWebRequestTexture.GetTexture (GetFileLocation (cachedFileName))) {
